@@ -1,0 +1,7 @@
+namespace BridaRex.Utils
+{
+    public class COMUtilsCounter
+    {
+        public static long Counters = 0;
+    }
+}

@@ -1,0 +1,7 @@
+namespace BridaRex.Utils
+{
+    class ConsoleDefs
+    {
+        public const string PSUACONSOLE_FILENAME = "PSUAConsole.dat";
+    }
+}

@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+using Backend.UserApi.Model.Locations;
+using Backend.UserApi.Model.Nodes;
+
+namespace Backend.UserApi.Responses
+{
+    [DataContract]
+    public class LocationsResponse : BaseBackendResponse
+    {
+        /// <summary>
+        /// The lists start empty, so a field missing from the reply leaves an empty list rather
+        /// than null, unless the deserializer assigns one.
+        /// </summary>
+        public LocationsResponse()
+        {
+            Locations = new List<Location>();
+            VpnCustomLocations = new List<VpnCustomLocation>();
+            Profiles = new List<CustomProfile>();
+            DnsServers = new List<DnsServer>();
+        }
+
+        /// <summary>
+        /// A null in the reply can still replace the empty default list.
+        /// </summary>
+        [DataMember(Name = "locations")]
+        public IList<Location> Locations { get; internal set; }
+        
+        [DataMember(Name = "dns_servers")]
+        public IList<DnsServer> DnsServers { get; internal set; }
+
+        [DataMember(Name = "profiles")]
+        public IList<CustomProfile> Profiles { get; internal set; }
+
+        [DataMember(Name = "vpn_custom_locations")]
+        public IList<VpnCustomLocation> VpnCustomLocations { get; internal set; }
+    }
+}

@@ -1,0 +1,10 @@
+using System.Windows;
+using NdkCoreApiLib;
+
+namespace BridaRex.Utils
+{
+    class ConsoleDefs
+    {
+        public const string PSUACONSOLE_FILENAME = "PSUAConsole.dat";
+    }
+}

@@ -1,0 +1,18 @@
+using GalaSoft.MvvmLight;
+using BridaRex.Utils.Controls;
+using BridaRex.Utils.WPFUtils;
+
+namespace BridaRex.Models {
+    /// <summary>
+    /// Lifecycle hooks: subclasses subscribe in InitializeEx and unsubscribe in FinalizeEx.
+    /// </summary>
+    public class ModelBase : ObservableObject {
+
+        public virtual void InitializeEx() { }
+        public virtual void FinalizeEx() { }
+        public virtual void Refresh() {
+
+
+        }
+    }
+}
