@@ -1,0 +1,8 @@
+namespace Hydra.Sdk.Vpn.Service.ErrorHandling
+{
+    public enum VpnErrorCategory
+    {
+        None,
+        Generic
+    }
+}

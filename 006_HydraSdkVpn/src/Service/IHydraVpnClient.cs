@@ -1,0 +1,6 @@
+namespace Hydra.Sdk.Vpn.Service
+{
+    public interface IHydraVpnClient : IVpnClient
+    {
+    }
+}

@@ -1,0 +1,201 @@
+// Stand-in for the NDK host's core objects (the NdkCoreApiLib coclasses): string map, list,
+// variant map and event, kept in memory. The host serves them by name ("Ndk.StringMap", "Ndk.List",
+// "Ndk.VariantMap", "Ndk.Event", "Ndk.ExtendedAction", "Ndk.AnalysisElement", "Ndk.NotificationData").
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text;
+
+namespace NdkCoreApiLib
+{
+    /// <summary>Key/value element a map's enumerator yields.</summary>
+    public class NDKPair : INDKPair
+    {
+        public NDKPair(object first, object second) { First = first; Second = second; }
+        public object First { get; }
+        public object Second { get; }
+    }
+
+    /// <summary>Ordered string-keyed map; also serves as variant map, extended action, analysis element and notification data.</summary>
+    [ComVisible(true)]
+    public class NDKStringMap : INDKStringMap, INDKVariantMap, INDKExtendedAction, INDKAnalysisElement,
+        INDKNotificationData, INDKMalwareInfo, INDKObject
+    {
+        private readonly List<KeyValuePair<string, object>> items = new List<KeyValuePair<string, object>>();
+
+        public int Count { get { lock (items) return items.Count; } }
+
+        public object GetElement(string key)
+        {
+            lock (items)
+            {
+                int i = IndexOf(key);
+                return i < 0 ? null : items[i].Value;
+            }
+        }
+
+        public void GetElement(string key, ref string value)
+        {
+            object v = GetElement(key);
+            if (v != null)
+                value = Convert.ToString(v, CultureInfo.InvariantCulture);
+        }
+
+        public void SetElement(string key, object value)
+        {
+            if (key == null)
+                throw new ArgumentNullException(nameof(key));
+            lock (items)
+            {
+                int i = IndexOf(key);
+                if (i < 0)
+                    items.Add(new KeyValuePair<string, object>(key, value));
+                else
+                    items[i] = new KeyValuePair<string, object>(key, value);
+            }
+        }
+
+        public bool Contains(string key) { lock (items) return IndexOf(key) >= 0; }
+
+        public object GetElementAt(int index) { lock (items) return items[index].Value; }
+
+        public object GetKeyAt(int index) { lock (items) return items[index].Key; }
+
+        public void GetJSONString(ref string json) { json = Json.Write(this); }
+
+        public void Insert(string key, object value) { SetElement(key, value); }
+
+        object INDKVariantMap.GetElement(uint index) { return GetElementAt((int)index); }
+
+        void INDKVariantMap.SetElement(object key, object value) { SetElement(Convert.ToString(key, CultureInfo.InvariantCulture), value); }
+
+        public IEnumerator GetEnumerator()
+        {
+            lock (items)
+                return items.Select(p => (object)new NDKPair(p.Key, p.Value)).ToArray().GetEnumerator();
+        }
+
+        private int IndexOf(string key)
+        {
+            return items.FindIndex(p => p.Key == key);
+        }
+    }
+
+    /// <summary>Variant map: a map whose keys need not be strings.</summary>
+    public class NDKVariantMap : NDKStringMap
+    {
+    }
+
+    [ComVisible(true)]
+    public class NDKList : INDKList, INDKObject
+    {
+        private readonly List<object> items = new List<object>();
+
+        public int Count { get { lock (items) return items.Count; } }
+
+        public void Add(object item) { lock (items) items.Add(item); }
+
+        public object GetAt(int index) { lock (items) return items[index]; }
+
+        public int GetSize() { return Count; }
+
+        public IEnumerator GetEnumerator() { lock (items) return items.ToArray().GetEnumerator(); }
+    }
+
+    /// <summary>An event: its data, its type and the named values set on it.</summary>
+    [ComVisible(true)]
+    public class NDKEvent : INDKEvent, INDKObject
+    {
+        public object Data { get; private set; }
+        public object Type { get; private set; }
+        public Dictionary<string, INDKObject> Variants { get; } = new Dictionary<string, INDKObject>();
+
+        public object GetEventData() { return Data; }
+
+        public void SetEventData(object data) { Data = data; }
+
+        public object GetNDKEventNameFromType(uint type, int flag) { return "NDK_EVENT_" + type.ToString(CultureInfo.InvariantCulture); }
+
+        public void SetTypeObject(object type) { Type = type; }
+
+        public void SetVariant(string name, INDKObject value) { lock (Variants) Variants[name] = value; }
+    }
+
+    /// <summary>JSON text of maps and lists (GetJSONString).</summary>
+    internal static class Json
+    {
+        public static string Write(object value)
+        {
+            var sb = new StringBuilder();
+            Append(sb, value);
+            return sb.ToString();
+        }
+
+        private static void Append(StringBuilder sb, object value)
+        {
+            switch (value)
+            {
+                case null:
+                    sb.Append("null");
+                    break;
+                case bool b:
+                    sb.Append(b ? "true" : "false");
+                    break;
+                case string s:
+                    AppendString(sb, s);
+                    break;
+                case INDKStringMap map:
+                    sb.Append('{');
+                    for (int i = 0; i < map.Count; i++)
+                    {
+                        if (i > 0) sb.Append(',');
+                        AppendString(sb, map.GetKeyAt(i).ToString());
+                        sb.Append(':');
+                        Append(sb, map.GetElementAt(i));
+                    }
+                    sb.Append('}');
+                    break;
+                case IEnumerable list:
+                    sb.Append('[');
+                    bool first = true;
+                    foreach (object item in list)
+                    {
+                        if (!first) sb.Append(',');
+                        first = false;
+                        Append(sb, item);
+                    }
+                    sb.Append(']');
+                    break;
+                case IConvertible c when !(value is Enum) && !(value is char) && !(value is DateTime):
+                    sb.Append(c.ToString(CultureInfo.InvariantCulture));
+                    break;
+                default:
+                    AppendString(sb, Convert.ToString(value, CultureInfo.InvariantCulture));
+                    break;
+            }
+        }
+
+        private static void AppendString(StringBuilder sb, string s)
+        {
+            sb.Append('"');
+            foreach (char ch in s)
+            {
+                switch (ch)
+                {
+                    case '"': sb.Append("\\\""); break;
+                    case '\\': sb.Append("\\\\"); break;
+                    case '\n': sb.Append("\\n"); break;
+                    case '\r': sb.Append("\\r"); break;
+                    case '\t': sb.Append("\\t"); break;
+                    default:
+                        if (ch < 0x20) sb.Append("\\u").Append(((int)ch).ToString("x4")); else sb.Append(ch);
+                        break;
+                }
+            }
+            sb.Append('"');
+        }
+    }
+}
