@@ -4,13 +4,6 @@ using System.Threading.Tasks;
 
 namespace VELROBEX
 {
-    public enum TaskType
-    {
-        Custom,
-        Connect,
-        Disconnect
-    }
-
     class QueueTask
     {
         private System.Func<ConcurrentQueue<INDKListener>, object, Task> task;

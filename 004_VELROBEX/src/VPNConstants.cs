@@ -27,6 +27,19 @@ namespace VELROBEX
         /// Reports a failure of the SDK connection itself rather than of the VPN tunnel.
         /// </summary>
         VPN_ERROR_CODE_SDK_CONNECTION_ERROR = 15, //JALSAREL-5063 IT IS TAKEN FROM VPNMANAGER.CS FILE
+        VPN_ERROR_CODE_BLOCKED_COUNTRY = 16,
+        VPN_ERROR_CODE_OPERATION_NOT_DEFINED = 17,
+
+        // Names the connect flow uses for the same codes.
+        Success = VPN_ERROR_CODE_RESULT_OK,
+        VPNInternalError = VPN_ERROR_CODE_RESULT_CONNECTION_ERROR,
+        GeneralError = VPN_ERROR_CODE_RESULT_GENERIC_ERROR,
+        RegionNotSetted = VPN_ERROR_CODE_RESULT_CONFIG_SET_COUNTRY,
+        InvalidRegion = VPN_ERROR_CODE_RESULT_NOT_EXIST_COUNTRY,
+        ForbiddenUser = VPN_ERROR_CODE_RESULT_TOKEN_INVALID,
+        CancelledByToken = VPN_ERROR_CODE_CANCELLED,
+        BlockedCountry = VPN_ERROR_CODE_BLOCKED_COUNTRY,
+        OperationNotDefined = VPN_ERROR_CODE_OPERATION_NOT_DEFINED,
     }
     //<JALSAREL-5063-GYWE Ends: 31-10-2019>
 
@@ -41,6 +54,23 @@ namespace VELROBEX
         ,TokenErrors = 2
         ,Unknown    = 0xFFFFFFFF
     };
+
+    /// <summary>
+    /// Results of the login, logout and country operations, as sent to listeners; 0 is success.
+    /// </summary>
+    enum UAOpResult : uint
+    {
+        UA_OP_RES_SUCCESS = 0,
+        UA_OP_RES_FAILED,
+        UA_OP_RES_CANCELED,
+        UA_OP_RES_BADSTATE,
+        UA_OP_RES_UNAUTHORIZED,
+        UA_OP_RES_BANNED,
+        UA_OP_RES_FORBIDDEN,
+        UA_OP_RES_IMPOSSIBLETOREADCREDENTIALS,
+        UA_OP_RES_LOGOUT_FAILED,
+        UA_OP_RES_GETCOUNTRIES_FAILED
+    }
 
 
 }

@@ -68,7 +68,7 @@ namespace VELROBEX
                 COMUtils.CallMethod(() =>
                 {
                     string sVal = "Unknown";
-                    mapOptions.GetElement("sourceName", ref sVal);
+                    mapOptions.GetElement("SourceName", ref sVal);
                     sourceName = sVal;
                     string sourceString = "";
                     mapOptions.GetJSONString(ref sourceString);
@@ -106,7 +106,7 @@ namespace VELROBEX
                         GetLocationsResponse loginRes = null;
                         bool bAutomaticStrategy = false;
                         // With no options the stored current country is used; with options, the
-                        // "country" entry wins and the stored country is the fallback when it is
+                        // "ActivationCountry" entry wins and the stored country is the fallback when it is
                         // blank.
                         if (vOptions is null)
                         {
@@ -119,7 +119,7 @@ namespace VELROBEX
                                 COMUtils.CallMethod(() =>
                                 {
                                     string country = String.Empty;
-                                    mapOptions.GetElement("country", ref country);
+                                    mapOptions.GetElement("ActivationCountry", ref country);
                                     currentCountry = country;
                                 });
                             }
@@ -144,7 +144,7 @@ namespace VELROBEX
                             {
                                 // The country list is needed both to check the requested country
                                 // and to find the node passed to the credentials call.
-                                loginRes = await SDKUnifiedCall<GetLocationsResponse, GetLocationsRequest>((i) => _SDKUnified.GetCountriesAsync(i), "GetCountries", GetSafeToken(), getLocationRequest, true, true);
+                                loginRes = await SDKUnifiedCall<GetLocationsResponse, GetLocationsRequest>((i) => UnifiedSdkObject.GetLocationsAsync(i as GetLocationsRequest), "GetCountries", GetSafeToken(), getLocationRequest, true, true);
                             }
                             catch (Exception eCountry)
                             {
@@ -279,7 +279,7 @@ namespace VELROBEX
                                     WithCertificate = true,
                                     Protocol = Protocol.TCP
                                 };
-                                getCredentialsRes = await SDKUnifiedCall<GetCredentialsResponse, GetCredentialsRequest>((i) => _SDKUnified.GetCredentialsVpnAsync(i), "CredentialsVpn", GetSafeToken(), getCredentialsRequest, true, true);
+                                getCredentialsRes = await SDKUnifiedCall<GetCredentialsResponse, GetCredentialsRequest>((i) => UnifiedSdkObject.GetCredentialsAsync(i as GetCredentialsRequest), "CredentialsVpn", GetSafeToken(), getCredentialsRequest, true, true);
                                 if (getCredentialsRes is { } && getCredentialsRes.Result == ResponseResult.Success)
                                 {
 
@@ -295,7 +295,7 @@ namespace VELROBEX
                                     };
 
                                     Logger.GetLogger().TraceMessage(Logger.VPN_CLIENT_AREA, Logger.LogLevel.INFO, "ActivateAsync(): Connect to {0}", currentCountry);
-                                    startVpnRes = await SDKUnifiedCall<StartVpnResponse, StartVpnRequest>((i) => _SDKUnified.StartVpnAsync(i), "StartVpn", GetSafeToken(), requestStartVpn, true, true);
+                                    startVpnRes = await SDKUnifiedCall<StartVpnResponse, StartVpnRequest>((i) => UnifiedSdkObject.StartVpnAsync(i as StartVpnRequest), "StartVpn", GetSafeToken(), requestStartVpn, true, true);
 
                                     #endregion
                                 }
@@ -339,6 +339,7 @@ namespace VELROBEX
                                                 // The credential's route data is kept to look up the
                                                 // connected server's country and city after success.
                                                 currentServerCountry = getCredentialsRes.Credentials.HydraRoutesJson;
+                                                lastVpnCountryIdSuccessActivated = node.LocationId;
                                             }
                                         }
                                     }

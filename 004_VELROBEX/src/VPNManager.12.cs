@@ -56,7 +56,7 @@ namespace VELROBEX
 
                     // The current kill switch state is read first so that the action is only taken
                     // when it differs from what the settings and connection want.
-                    var ks = SDKUnifiedCall<bool, Object>(KillSwitchStatus, "KillSwitchStatus", GetSafeToken());
+                    var ks = SDKUnifiedCall<bool, Object>(GetKillSwitchStateInternal, "KillSwitchStatus", GetSafeToken());
                     ks?.Wait(GetSafeToken());
 
                     // Cancellation leaves RequireUpdatekillSwitchStatus unchanged, so a pending
@@ -77,14 +77,14 @@ namespace VELROBEX
                     if (VPNEnabled && killSwithEnabled && !killSwitchStatus)
                     {
                         Logger.GetLogger().TraceMessage("VPN_CLIENT_AREA", Logger.LogLevel.DEBUG, "UpdateKillSwitchStatus(): Enabling KillSwitch");
-                        var ke = SDKUnifiedCall<MethodResponse, Object>(KillSwitchEnable, "KillSwitchEnable", GetSafeToken());
+                        var ke = SDKUnifiedCall<MethodResponse, Object>(EnableKillSwitchInternal, "KillSwitchEnable", GetSafeToken());
                         ke.Wait(GetSafeToken());
                         response = ke?.Result;
                     }
                     else if ((!VPNEnabled || (!killSwithEnabled && killSwitchStatus)))
                     {
                         Logger.GetLogger().TraceMessage("VPN_CLIENT_AREA", Logger.LogLevel.DEBUG, "UpdateKillSwitchStatus(): Disabling KillSwitch");
-                        var kd = SDKUnifiedCall<MethodResponse, Object>(KillSwitchDisable, "KillSwitchDisable", GetSafeToken());
+                        var kd = SDKUnifiedCall<MethodResponse, Object>(DisableKillSwitchInternal, "KillSwitchDisable", GetSafeToken());
                         kd.Wait(GetSafeToken());
                         response = kd?.Result;
                     }

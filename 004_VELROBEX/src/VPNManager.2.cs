@@ -32,7 +32,6 @@ using UnifiedSDK.Core.RPC.Gateway.Account;
 using System.Net.NetworkInformation;
 using UnifiedSDK.Core.RPC.Gateway.License;
 using BridaRex.Models;
-using BridaRex.Models.Notifications.Android;
 using UnifiedSDK.Core.System.RemoteResources;
 using UnifiedSDK.Core;
 using UnifiedSDK.Core.System.Shell;
@@ -68,7 +67,7 @@ namespace VELROBEX
             Logger.GetLogger().TraceMessage("VPN_CLIENT_AREA", Logger.LogLevel.Debug, "TimerCheckTraffic_Elapsed(): add get traffic task");
             // Traffic is read through the task queue, so timer ticks are serialized with other VPN
             // operations and the gateway is updated.
-            this.AddTask(async (listeners, _params) => await GetTrafficInfoAsync(this.GetSafeToken(), listeners, bUpdateGW: true, bHasTrafficChanged: hasTrafficChanged), null, null, TaskType.GetTraffic);
+            this.AddTask(async (listeners, _params) => await GetTrafficInfoAsync(this.GetSafeToken(), listeners, force: hasTrafficChanged), null, null, TaskType.GetTraffic);
         }
 
         public void Stop()
@@ -519,7 +518,7 @@ namespace VELROBEX
                                     if (resultOp.Result == 0)
                                     {
                                         // Actualizamos la información del tráfico
-                                        await GetTrafficInfoAsync(this.GetSafeToken(), null, bUpdateGW: true, bHasTrafficChanged: true);
+                                        await GetTrafficInfoAsync(this.GetSafeToken(), null, force: true);
 
                                         // Reconnects only if this task disconnected the VPN and
                                         // nothing has reconnected it since.
@@ -654,9 +653,9 @@ namespace VELROBEX
                 }
                 else
                 {
-                    // The call waits at most 3 seconds and can be cancelled by the current token.
-                    // A timeout or cancellation goes to the catch below and is only logged.
-                    ppalDispatcher.Invoke(action, DispatcherPriority.Normal, this.GetSafeToken(), TimeSpan.FromSeconds(3));
+                    // The action is queued on the dispatcher and waited for at most 3 seconds;
+                    // cancelling the current token drops it if it has not run yet. A failure goes to the catch below and is only logged.
+                    ppalDispatcher.InvokeAsync(action, DispatcherPriority.Normal, this.GetSafeToken()).Task.Wait(TimeSpan.FromSeconds(3));
                 }
             }
             catch (Exception ex)
@@ -764,7 +763,7 @@ namespace VELROBEX
                 // Obtenemos la información de tráfico
                 this.AddTask(async (listeners, _params) =>
                 {
-                    await GetTrafficInfoAsync(this.GetSafeToken(), listeners, bUpdateGW: true, bHasTrafficChanged: false);
+                    await GetTrafficInfoAsync(this.GetSafeToken(), listeners, force: false);
                     this.UpdateCheckTraffictTimer(false);
                 }, null, null, TaskType.Custom);
 

@@ -878,7 +878,7 @@ namespace VELROBEX
             // This blocks the caller on the asynchronous SDK call. It runs through Task.Run so the
             // awaited continuation does not need the caller's synchronization context.
             var result = Task.Run(async () => 
-                await this.SDKUnifiedCall(
+                await this.SDKUnifiedCall<GetConnectionStateResponse, object>(
                     async (_params) => await UnifiedSdkObject.GetConnectionStateAsync()
                         .ConfigureAwait(false),
                     "ConnectionVPN", GetSafeToken())).GetAwaiter().GetResult();

@@ -50,7 +50,7 @@ namespace VELROBEX
 
 			// Blocks synchronously on the async SDK call; Task.Run keeps the await off the
 			// caller's context.
-			GetConnectedServerInfoResponse serverInfoResponse = Task.Run(async () => await SdkProxy.GetConnectedServerInfo(GetSafeToken())).GetAwaiter().GetResult();
+			GetConnectedServerInfoResponse serverInfoResponse = Task.Run(async () => await UnifiedSdkObject.GetConnectedServerInfoAsync(GetSafeToken())).GetAwaiter().GetResult();
 			if (serverInfoResponse == null || serverInfoResponse.Result != ResponseResult.Success)
 			{
 				return null;
@@ -61,7 +61,7 @@ namespace VELROBEX
 			// The country list is loaded lazily, only on first use.
 			if (cachedCountriesList == null)
 			{
-				Task.Run(async () => await FillCountryList()).Wait(GetSafeToken());
+				Task.Run(async () => await GetCountriesAsync(GetSafeToken(), null)).Wait(GetSafeToken());
 			}
 
 			try
@@ -117,7 +117,7 @@ namespace VELROBEX
 									Protocol = Protocol.Wireguard
 								};
 
-								Task<GetCredentialsResponse> task = Task.Run(async () => await SdkProxy.VpnGetCredentials(requestCred));
+								Task<GetCredentialsResponse> task = Task.Run(async () => await UnifiedSdkObject.GetCredentialsAsync(requestCred));
 								task.Wait(GetSafeToken());
 								// task.Wait throws if the token is cancelled, and that exception
 								// is caught below.
@@ -383,7 +383,7 @@ namespace VELROBEX
 			// A random non-negative number per request keeps intermediate caches from serving a
 			// stale traffic value. Masking with long.MaxValue clears the sign bit.
 			ulong nocache = (ulong)(BitConverter.ToInt64(Guid.NewGuid().ToByteArray(), 0) & long.MaxValue);
-			string requestString = string.Format("{0}?nocache={1}&access_token={2}", "https://api.pango-cloud.com/user/remainingTraffic", nocache, accessToken);
+			string requestString = string.Format("{0}?nocache={1}&access_token={2}", CfgStore.getValue(ConsoleConfigIds.CONFIG_IDS.VPN_TRAFFIC_REST_URL, null) ?? "https://api.pango-cloud.com/user/remainingTraffic", nocache, accessToken);
 
 			if (clientHTTPTraffic != null)
 			{

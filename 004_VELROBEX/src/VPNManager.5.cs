@@ -24,7 +24,7 @@ using System.Linq;
 using System.Windows;
 using static PSUAApiLib.Constants;
 using UnifiedSDK;
-using static UnifiedSDK.Core.Model.Enums;
+using UnifiedSDK.Core.Model.Enums;
 using UnifiedSDK.Core.RPC.Vpn;
 using UnifiedSDK.Core.RPC;
 
@@ -402,8 +402,8 @@ namespace VELROBEX
                 {
                     COMUtils.CallMethod(delegate ()
                     {
-                                if (mapOptions.Contains("source"))
-                                        sourceName = Convert.ToString(mapOptions.GetElement("source"));
+                                if (mapOptions.Contains("SourceName"))
+                                        sourceName = Convert.ToString(mapOptions.GetElement("SourceName"));
                     }, false);
                 }
             }

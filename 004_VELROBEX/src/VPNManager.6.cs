@@ -915,7 +915,7 @@ namespace VELROBEX
             {
                 try
                 {
-                    System.Threading.Tasks.Task<ResultOperations> t = this.ActivateAsync(GetSafeToken(), null, vOptions);
+                    System.Threading.Tasks.Task<ResultOperations> t = this.ActivateAsync(GetSafeToken(), null, vOptions, true);
                     t.Wait(GetSafeToken());
                     result = t.Result;
                 }

@@ -255,52 +255,6 @@ namespace VELROBEX
         }
         #endregion
 
-        private void UpdateKillSwitchStatus()
-        {
-            if (IsVPNInstalled())
-            {
-                // kill switch can change the network adapter configuration so it must be run as task in queue
-                AddTask(async (ConcurrentQueue<INDKListener> listeners, object _params) =>
-                {
-                    try
-                    {
-                        bool enable = vpnEnabled;
-                        // Without a bool parameter, the switch follows the current VPN enabled
-                        // setting. This caller passes null, so that setting is always used here.
-                        if (_params != null && _params is bool) // This forces to enable/disable killswitch with the parameter
-                        {
-                            enable = (bool)_params;
-                        }
-
-                        // The current connection state is passed to the SDK along with the
-                        // requested switch state.
-                        bool isconnected = await IsVPNConnectedAsync();
-                        // An access token is fetched only if none is held yet.
-                        if (string.IsNullOrEmpty(sdkAccessToken))
-                        {
-                            sdkAccessToken = GetAppAccessToken();
-                        }
-
-                        AppInfo appinfo = AppInfo.Init(AppInfo.AppEnum.BASEAPP, appAccessToken: sdkAccessToken, ClientGUIConfigUtils.GetDefaultAPIKeyInEncryptedAsBase64());
-                        if (enable)
-                        {
-                            Logger.GetLogger().TraceMessage("VPN_CLIENT_AREA", Logger.LogLevel.INFO_LEVEL, "UpdateKillSwitchStatus(): Ativing killswitch");
-                            await VpnSdk.Instance.ToggleKillSwitchAsync(true, isconnected);
-                        }
-                        else
-                        {
-                            Logger.GetLogger().TraceMessage("VPN_CLIENT_AREA", Logger.LogLevel.INFO_LEVEL, "UpdateKillSwitchStatus(): Deactivating killswitch");
-                            await VpnSdk.Instance.ToggleKillSwitchAsync(false, isconnected);
-                        }
-                    }
-                    catch (Exception e)
-                    {
-                        Logger.GetLogger().TraceMessage("VPN_CLIENT_AREA", Logger.LogLevel.ERROR_LEVEL, "UpdateKillSwitchStatus(): ocurred an error. Exception info: {0}", e.ToString());
-                    }
-                }, null, null, TaskType.Custom);
-            }
-        }
-
         private void VpnSDK_StateChanged(object sender, UnifiedSDK.Core.Model.EventArgs.StateChangedEventArgs e)
         {
             // SDK states are mapped onto this class's state codes: Connected to 2, Disconnected to

@@ -137,6 +137,9 @@ namespace VELROBEX
         private List<INDKListener> trafficInfoListeners;
 
         private string lastVpnCountrySuccessActivated = string.Empty;
+        private string lastVpnCountryIdSuccessActivated = string.Empty;
+        /// <summary>Prefix of the names in the activate-result event sent to listeners.</summary>
+        private const string ndkNameString = "";
         private GetLocationsResponse cachedCountriesList = null;
         private bool vpnConnected;
         private bool vpnConnecting;
@@ -404,7 +407,7 @@ namespace VELROBEX
                                 {
                                     // Blocking wait on the async call. Cancelling the token ends
                                     // the wait, not necessarily the operation.
-                                    Task.Run(async () => await this.DeactivateAsync(GetSafeToken())).Wait(GetSafeToken());
+                                    Task.Run(async () => await this.DeactivateAsync(GetSafeToken(), null, null)).Wait(GetSafeToken());
                                 }
                                 if (this.isLoggedIn)
                                 {

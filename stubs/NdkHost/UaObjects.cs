@@ -131,7 +131,7 @@ namespace NdkHost
         public void GetRegisteredClientsCount(ref int count) { count = RegisteredClients; }
     }
 
-    /// <summary>Product data, product info and white-label info by key; a key it lacks gives the default asked for.</summary>
+    /// <summary>Product data, product info and white-label info by key; a key it lacks fails (E_FAIL), so callers fall through to their next source.</summary>
     public class UAInfo : IUAInfo
     {
         public Dictionary<string, object> ProductData { get; } = new Dictionary<string, object>();
@@ -145,7 +145,9 @@ namespace NdkHost
         private static object Find(Dictionary<string, object> values, string key, object def)
         {
             lock (values)
-                return key != null && values.TryGetValue(key, out object v) ? v : def;
+                if (key != null && values.TryGetValue(key, out object v))
+                    return v;
+            throw new COMException("No value for " + key, unchecked((int)0x80004005));
         }
     }
 

@@ -207,7 +207,7 @@ namespace UnifiedSDK.Service
         public static bool AnalyticsEnabled { get; set; }
         public static bool TrafficUnlimited { get; set; }
         public static long TrafficLimit { get; set; }
-        public static long TrafficUsed { get; private set; }
+        public static long TrafficUsed { get; set; }
         public static long TrafficStart { get; set; }
         /// <summary>0: no limit; otherwise more requests than this within one second are refused.</summary>
         public static int RequestsPerSecond { get; set; }

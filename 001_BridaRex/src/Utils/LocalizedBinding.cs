@@ -3,7 +3,7 @@ namespace BridaRex.Utils
     using System.Security.Permissions;
     using System.Threading;
     using System.Windows.Data;
-    using System.Windows.Localizability;
+    using System.Windows;
     using System.Windows.Markup;
 
     /// <summary>

@@ -29,12 +29,12 @@ namespace Backend.UserApi.Responses
         public ResponseResult Result { get; internal set; }
 
         /// <summary>
-        /// All three must hold: HTTP 200, an empty error, and a result of OK, Successful or
-        /// Unlimited. A 200 with an "error" text is still a failure.
+        /// All three must hold: HTTP 200, an empty error, and a result of Ok or Unlimited.
+        /// A 200 with an "error" text is still a failure.
         /// </summary>
         public virtual bool RequestSucceeded => (Metadata?.StatusCode == System.Net.HttpStatusCode.OK
                                && string.IsNullOrEmpty(Error)
-                               && Result is ResponseResult.OK or ResponseResult.Successful or ResponseResult.Unlimited);
+                               && Result is ResponseResult.Ok or ResponseResult.Unlimited);
         
         /// <summary>
         /// Marks the response as not deserialized; the error text may be null.

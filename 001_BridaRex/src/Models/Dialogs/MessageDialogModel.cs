@@ -1,6 +1,5 @@
 using System.Windows;
-using CommonWpfLib;
-using BridaRex.Utils.MessengerTokens;
+using static BridaRex.Utils.MessengerTokens;
 
 namespace BridaRex.Models.Dialogs
 {

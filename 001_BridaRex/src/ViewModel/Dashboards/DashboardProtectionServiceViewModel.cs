@@ -2,10 +2,8 @@ using System.Windows;
 using System.Windows.Controls;
 using GalaSoft.MvvmLight;
 using BridaRex.Utils;
-using BridaRex.Utils.MessengerTokens;
+using static BridaRex.Utils.MessengerTokens;
 using BridaRex.Models;
-using BridaRex.Models.Plans;
-using BridaRex.Models.Workloads;
 using BridaRex.Models.Dashboards;
 
 namespace BridaRex.ViewModel.Dashboards

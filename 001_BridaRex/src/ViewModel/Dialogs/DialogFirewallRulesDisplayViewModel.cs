@@ -154,10 +154,10 @@ namespace BridaRex.ViewModel.Dialogs
 		{
 			if(obj != null && ReferenceEquals(obj.Receptor, this))
 			{
-				if(obj.Response == Utils.MessengerTokens.FirewallEditRulesResponseMessage.ResponseTypes.SAVE)
+				if(obj.Response == Utils.MessengerTokens.FirewallEditRulesResponseMessage.ResponseTypes.Saved)
 				{
 					// The local list already shows the state that was saved, so the reload after
-					// this save is suppressed. The edit dialog sends SAVE only after its changes
+					// this save is suppressed. The edit dialog sends Saved only after its changes
 					// are applied.
 					refreshAfterSave = false;
 					SaveRules();

@@ -70,6 +70,7 @@ namespace BridaRex.Models
             LoadUsingDays();
 
             InternalLoadXmlData(null);
+            MergeLicense();
         }
 
         public override void FinalizeEx()
@@ -100,6 +101,7 @@ namespace BridaRex.Models
             LoadUsingDays();
 
             InternalLoadXmlData(null);
+            MergeLicense();
         }
 
         public int ProductVersionType
@@ -220,6 +222,53 @@ namespace BridaRex.Models
             {
                 Set(() => AllProductProperties, ref allProductProperties, value);
             }
+        }
+
+        /// <summary>
+        /// A module of the product as the licence leaves it: enabled only while the product has it
+        /// and the licence has not expired.
+        /// </summary>
+        public class LicensedProperty
+        {
+            public bool Enabled;
+            public long VersionType;
+        }
+
+        private DictionaryEx<string, LicensedProperty> productPropertiesWithLicenseMerged = new DictionaryEx<string, LicensedProperty>();
+
+        /// <summary>
+        /// Keyed by module name: "Firewall" for the product property "HasFirewall". A module the
+        /// product does not list reads as disabled.
+        /// </summary>
+        public DictionaryEx<string, LicensedProperty> ProductPropertiesWithLicenseMerged
+        {
+            get
+            {
+                return productPropertiesWithLicenseMerged;
+            }
+            set
+            {
+                Set(() => ProductPropertiesWithLicenseMerged, ref productPropertiesWithLicenseMerged, value);
+            }
+        }
+
+        private void MergeLicense()
+        {
+            var license = GlobalDataModel.Instance.LicenseData.GroupedData;
+            var merged = new DictionaryEx<string, LicensedProperty>();
+            merged.SetDefaultValue(new LicensedProperty());
+            foreach (var property in ProductProperties)
+            {
+                if (property.Key.StartsWith("Has") && property.Value is bool)
+                {
+                    merged[property.Key.Substring(3)] = new LicensedProperty
+                    {
+                        Enabled = (bool)property.Value && !license.IsExpired,
+                        VersionType = license.VersionType
+                    };
+                }
+            }
+            ProductPropertiesWithLicenseMerged = merged;
         }
 
         public DateTime InstallTime

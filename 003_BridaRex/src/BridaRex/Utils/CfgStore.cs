@@ -36,7 +36,7 @@ namespace BridaRex.Utils
         /// <param name="item"></param>
         /// <param name="defValue"></param>
         /// <returns></returns>
-        public static object getValue(object item, object defValue)
+        public static object getValue(object item, object defValue = null)
         {
             Object returnValue = defValue;
 

@@ -10,6 +10,7 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Windows.Forms;
+using LoggerArea = BridaRex.Utils.Logger.Areas;
 
 
 namespace BridaRex.Utils
@@ -59,6 +60,28 @@ namespace BridaRex.Utils
         public static readonly string EVENT_CATEGORY_DSA = "DSA";
         public static readonly string EVENT_CATEGORY_NEWS = "NEWS";
         public static readonly string EVENT_CATEGORY_NOTIFICATION_CENTER = "NOTIFICATION_CENTER";
+        public static readonly string EVENT_CATEGORY_VPN = "VPN";
+        public static readonly string EVENT_CATEGORY_PAS_LOGIN = "PAS_LOGIN";
+        public static readonly string EVENT_CATEGORY_PAS_REFRESH = "PAS_REFRESH";
+        #endregion
+
+        #region VPN_AND_PAS_ACTIONS
+        //VPN Events (activate and deactivate get "_FROM_<source>" appended)
+        public static readonly string EVENT_ACTIONS_EVENT_CATEGORY_VPN_ACTIVATE = "ACTIVATE";
+        public static readonly string EVENT_ACTIONS_EVENT_CATEGORY_VPN_DEACTIVATE = "DEACTIVATE";
+        public static readonly string EVENT_ACTIONS_EVENT_CATEGORY_VPN_ERRORS = "ERRORS";
+        public static readonly string EVENT_ACTIONS_EVENT_CATEGORY_VPN_TIME_NEEDED_TO_CHANGE_TO_UNLIMITED = "TIME_NEEDED_TO_CHANGE_TO_UNLIMITED";
+        public static readonly string EVENT_ACTIONS_EVENT_CATEGORY_VPN_TIME_NEEDED_TO_CHANGE_TO_UNLIMITED_TOO_MUCH = "TIME_NEEDED_TO_CHANGE_TO_UNLIMITED_TOO_MUCH";
+        public static readonly string EVENT_ACTIONS_EVENT_CATEGORY_VPN_TIME_NEEDED_TO_CHANGE_TO_UNLIMITED_EXCEPTION = "TIME_NEEDED_TO_CHANGE_TO_UNLIMITED_EXCEPTION";
+
+        //PAS (authorization server) Events; the HTTP error and exception labels get the status or HRESULT appended
+        public static readonly string EVENT_ACTION_PAS_OK = "OK";
+        public static readonly string EVENT_ACTION_PAS_ERROR = "ERROR";
+        public static readonly string EVENT_ACTION_PAS_HTTP_ERROR = "HTTP_ERROR_";
+        public static readonly string EVENT_ACTION_PAS_EXCEPTION = "EXCEPTION_";
+        public static readonly string EVENT_ACTION_PAS_REFRESH_INVALID_SCOPES = "INVALID_SCOPES";
+        public static readonly string EVENT_ACTION_PAS_REFRESH_INVALID_TOKEN = "INVALID_TOKEN";
+        public static readonly string EVENT_ACTION_PAS_REFRESH_TOKEN_LIFE_REMAINING = "TOKEN_LIFE_REMAINING";
         #endregion
 
         #region ACTIONS_TYPES
@@ -161,7 +184,7 @@ namespace BridaRex.Utils
         /// when they are non-empty. The Measurement Protocol expects the value to be an integer in
         /// text form.
         /// </summary>
-        public static void trackEvent(string trackingID, string category, string action, string label, string value)
+        public static void trackEvent(string trackingID, string category, string action, string label = null, string value = null)
         {
             if (Active)
             {

@@ -14,8 +14,54 @@ namespace BridaRex.Utils
 			Error,
 			Warning,
 			Information,
-			Verbose
+			Verbose,
+			// Names some callers use for the same levels.
+			ERROR = Error,
+			LOGLEVEL_ERROR = Error,
+			DEBUG = Verbose,
+			LOG_LEVEL_DEBUG = Verbose,
+			IMPORTANT = Warning,
+			// Names the VPN classes use; POWER_USER_LEVEL is a level of its own, between
+			// Information and Verbose for the VPN SDK's log.
+			Debug = Verbose,
+			TRACE = Verbose,
+			VERBOSE = Verbose,
+			QUITE_VERBOSE = Verbose,
+			LOG_VERBOSE = Verbose,
+			LOG_DEBUG = Verbose,
+			E_DEBUG = Verbose,
+			DEBUG_LEVEL = Verbose,
+			Info = Information,
+			INFO = Information,
+			NORMAL = Information,
+			INFO_LEVEL = Information,
+			WARNING = Warning,
+			LOG_WARNING = Warning,
+			WARNING_LEVEL = Warning,
+			LOG_ERROR = Error,
+			E_ERROR = Error,
+			ERROR_LEVEL = Error,
+			CRITICAL_LEVEL = Critical,
+			POWER_USER_LEVEL = Verbose + 1
 		}
+
+		// Log areas of the VPN classes.
+		public const string VPN_CATEGORY = "VPN_CATEGORY";
+
+		public const string VPN_CLIENT_AREA = "VPN_CLIENT_AREA";
+
+		/// <summary>Whether tracing is on (read once, like the rest of the logger).</summary>
+		public bool LogsEnabled => enabled;
+
+		/// <summary>Level the VPN SDK logs at while tracing is on.</summary>
+		public LogLevel vpnTraceLevel { get; set; } = LogLevel.INFO_LEVEL;
+
+		// Names some callers use for the areas.
+		public class CONSOLE_AREAS : Areas { }
+
+		public class LOGGER_AREAS : Areas { }
+
+		public const string CONVERTERS_AREA = Areas.CONVERTERS_AREA;
 
 		public class Areas
 		{

@@ -46,11 +46,12 @@ namespace BridaRex.Utils
 
         /// <summary>
         /// The catalog argument matters only on the first successful initialization; later calls
-        /// return the already initialized instance and ignore it.
+        /// return the already initialized instance and ignore it. With initialize false the proxy is
+        /// returned as it is, initialized or not.
         /// </summary>
-        public static NDKProxy getInstance(string catalog="PSUAConsole.dat")
+        public static NDKProxy getInstance(string catalog="PSUAConsole.dat", bool initialize = true)
         {
-            if (!NDKProxySingleton.Initialized)
+            if (initialize && !NDKProxySingleton.Initialized)
                 NDKProxySingleton.Initialize(catalog);
 
             return NDKProxySingleton;
@@ -60,7 +61,7 @@ namespace BridaRex.Utils
         /// Returns true only after the services started; any exception is logged and swallowed, so
         /// a failed start leaves the proxy uninitialized and the next getInstance retries it.
         /// </summary>
-        private bool Initialize(string catalog="PSUAConsole.dat")
+        public bool Initialize(string catalog="PSUAConsole.dat")
         {
             if (mInitialized)
             {
@@ -122,6 +123,21 @@ namespace BridaRex.Utils
                 mInitialized = true;
 
             return mInitialized;
+        }
+
+        /// <summary>
+        /// For objects the NDK host creates: the host's application context is taken from the
+        /// managed object, and the dispatcher is the one listeners hand notifications to. A proxy
+        /// already initialized is returned as it is.
+        /// </summary>
+        public static NDKProxy getInstanceFromManaged(object managed, System.Windows.Threading.Dispatcher dispatcher)
+        {
+            if (dispatcher != null)
+                BridaRex.Models.Listeners.GenericListener.defaultDispatchter = dispatcher;
+            if (!NDKProxySingleton.Initialized)
+                NDKProxySingleton.InitializeWithApplicationContext(NDKUtils.GetApplicationContext(managed));
+
+            return NDKProxySingleton;
         }
 
         //Create NDK Object

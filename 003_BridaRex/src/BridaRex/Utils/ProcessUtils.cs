@@ -34,7 +34,7 @@ namespace BridaRex.Utils
         /// Joins the arguments with single spaces and adds no quoting. An argument that contains a
         /// space reaches the child split in two. A null list starts the process with no arguments.
         /// </summary>
-        public static int LaunchProcess(String application, List<string> commandArgs, bool launchAsShellExecute = false, bool asAdmin = false, bool bWaitForEndProcess = false)
+        public static int LaunchProcess(String application, List<string> commandArgs, bool useShellExecute = false, bool elevatePrivileges = false, bool waitForProcess = false)
         {
             String args = String.Empty;
             if (commandArgs != null)
@@ -46,7 +46,7 @@ namespace BridaRex.Utils
                     args += arg + " ";
                 }
             }
-            return ProcessUtils.LaunchProcess(application, args, launchAsShellExecute, asAdmin, bWaitForEndProcess);
+            return ProcessUtils.LaunchProcess(application, args, useShellExecute, elevatePrivileges, waitForProcess);
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace BridaRex.Utils
                 // -1 matches ExitCodes.PROCESS_EXIT_CODE_ERROR. A cancelled elevation prompt also
                 // ends up here.
                 iExitCode = -1;
-                PSUAApiLib.Logger.GetLogger().TraceMessage("GENERIC_AREA", PSUAApiLib.Logger.LogLevel.Critical, "Cannot start process. Error {0}", e.Message.ToString());
+                Logger.GetLogger().TraceMessage("GENERIC_AREA", Logger.LogLevel.Critical, "Cannot start process. Error {0}", e.Message.ToString());
             }
 
             // The non-short-circuit & is safe here because both operands are plain bools and p is

@@ -200,6 +200,15 @@ namespace BridaRex.Utils
     internal class ProductPaths
     {
         /// <summary>
+        /// Registry path of the VPN settings, under the install key of the OS bitness; the VPN
+        /// SDK names its pipe after it.
+        /// </summary>
+        public static String getVPNConfigRegPath()
+        {
+            return (Environment.Is64BitOperatingSystem ? RegistryKeys.InstalationPath64 : RegistryKeys.InstalationPath32) + "\\VPN";
+        }
+
+        /// <summary>
         /// Always returns the shared "Current" resource folder, with a trailing backslash.
         /// </summary>
         public static String getImagesPath()

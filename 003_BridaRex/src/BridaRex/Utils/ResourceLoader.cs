@@ -26,6 +26,12 @@ namespace BridaRex.Utils
             SVG = 5,
         }
 
+        public enum ImageType
+        {
+            Bitmap = 0,
+            Vectorial = 1,
+        }
+
         IntPtr hmodDll;
 
         // Cache for decoded images
@@ -105,6 +111,21 @@ namespace BridaRex.Utils
 
             mCacheImages[strKey] = bmpFrame;
             return bmpFrame;
+        }
+
+        /// <summary>
+        /// An SVG resource comes back as a stream of its data (type Vectorial), any other image as
+        /// the cached BitmapFrame of GetImageFromId(int) (type Bitmap).
+        /// </summary>
+        public object GetImageFromId(int id, out ImageType type)
+        {
+            if (NativeMethods.FindResourceW(hmodDll, new IntPtr(id), GetResourceTypeString(ResourceType.SVG)) != IntPtr.Zero)
+            {
+                type = ImageType.Vectorial;
+                return GetResourceFromId(id);
+            }
+            type = ImageType.Bitmap;
+            return GetImageFromId(id);
         }
 
         /// <summary>

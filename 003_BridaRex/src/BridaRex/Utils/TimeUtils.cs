@@ -44,6 +44,15 @@ namespace BridaRex.Utils
             return dtDateTime;
         }
 
+        /// <summary>
+        /// Time to compare server-issued expirations with: this machine's clock, in UTC when utc
+        /// is set and local time otherwise.
+        /// </summary>
+        public static DateTime GetServerTime(bool utc)
+        {
+            return utc ? DateTime.UtcNow : DateTime.Now;
+        }
+
         public static long CurrentUnixTimestamp()
         {
             System.TimeSpan span = (DateTime.UtcNow - new DateTime(1970, 1, 1));

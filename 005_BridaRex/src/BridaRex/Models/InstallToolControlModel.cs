@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using PSCCGUIUtilsLib;
 using BridaRex.Utils;
-using BridaRex.Utils.WPFUtils;
 
 namespace BridaRex.Models {
     public class InstallToolControlModel : ModelBase

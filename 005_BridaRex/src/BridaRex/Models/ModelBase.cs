@@ -1,6 +1,4 @@
 using GalaSoft.MvvmLight;
-using BridaRex.Utils.Controls;
-using BridaRex.Utils.WPFUtils;
 
 namespace BridaRex.Models {
     /// <summary>

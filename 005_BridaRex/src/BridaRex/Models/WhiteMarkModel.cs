@@ -15,6 +15,11 @@ using System.Windows.Input;
 
 namespace BridaRex.Models {
     public class WhiteMarkModel : ModelBase {
+        /// <summary>
+        /// The property name raised once the branding has been reloaded.
+        /// </summary>
+        public const string WhiteMarkRefreshed = "WhiteMarkRefreshed";
+
         #region Variables
         private DictionaryEx<string, Brush> colors = new DictionaryEx<string, Brush>();
         private DictionaryEx<string, string> strings = new DictionaryEx<string, string>();

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Media;
-using PSCCGuiUtilsDefs;
+using static BridaRex.Utils.PSCCGuiUtilsDefs;
 using BridaRex.Models.Common;
 using BridaRex.Models.Common.Firewall;
 
@@ -146,7 +146,12 @@ namespace BridaRex.Utils
 				E_INFORMATION = 0,
 				E_ERROR,
 				E_OK,
-				E_CONFIRMATION
+				E_CONFIRMATION,
+				// Names the message dialog model reads: the same types, and a warning of its own.
+				ERROR = E_ERROR,
+				SUCCESS = E_OK,
+				WARNING_CONFIRM = E_CONFIRMATION,
+				WARNING
 			};
 
             public string CaptionText = "";
@@ -486,7 +491,8 @@ namespace BridaRex.Utils
                 eRequireCloseWindow = 0,
                 eClosingMainWindow,
                 eClosedMainWindow,
-                eCloseApplication
+                eCloseApplication,
+                ROLLBACK
             }
 
             public object response;
@@ -994,7 +1000,8 @@ namespace BridaRex.Utils
             DASHBOARD_SHOP_VPN_INAPP,
             DASHBOARD_DARK_WEB_SCANNER,
             DASHBOARD_PROTECTION_SERVICE,
-            FULL_REPORTS
+            FULL_REPORTS,
+            DIALOG_FIREWALLRULESDISPLAY
         }
     }
 }

@@ -9,7 +9,7 @@ using BridaRex.Models;
 using BridaRex.Utils;
 using BridaRex.Models.Listeners;
 using System.Windows.Input;
-using BridaRex.Utils.MessengerTokens;
+using static BridaRex.Utils.MessengerTokens;
 
 namespace BridaRex.ViewModel
 {

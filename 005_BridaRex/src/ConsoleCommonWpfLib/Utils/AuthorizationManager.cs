@@ -44,7 +44,13 @@ namespace ConsoleCommonWpfLib.Utils
             ERROR_WITH_INITIALIZATION,
             ERROR_EXCEPTION,
             ERROR_HTTP_EXCEPTION,
-            ERROR_GENERIC
+            ERROR_GENERIC,
+            // Names the authorization COM class returns the same codes under.
+            ERROR_NONE = OK_NEW_TOKENS,
+            ERROR_BAD_REQUEST = OK_SAME_TOKEN,
+            ERROR_INVALID_DATA = ERROR_INPUT_DATA_INVALID,
+            ERROR_CLIENT_GENERIC = ERROR_WITH_INITIALIZATION,
+            ERROR_BAD_URI = ERROR_HTTP_EXCEPTION
         }
 
         public static INDKStringMap Login(string email, string pass, List<string> scopes)

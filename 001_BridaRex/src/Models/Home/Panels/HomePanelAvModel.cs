@@ -9,7 +9,7 @@ using PSCCGUIUtilsLib;
 using BridaRex.Models.Listeners;
 using BridaRex.Models.Notifications;
 using BridaRex.Utils;
-using BridaRex.Utils.MessengerTokens;
+using static BridaRex.Utils.MessengerTokens;
 using BridaRex.ViewModel;
 using BridaRex.ViewModel.Notifications;
 using BridaRex.Views.Notifications;

@@ -1,8 +1,7 @@
 using NdkCoreApiLib;
-using TORTETIXGuiUtilsDefs;
+using static BridaRex.Utils.PSCCGuiUtilsDefs;
 using ALNEROApiLib;
 using BridaRex.Controls;
-using BridaRex.Utils.Ws;
 using ALNEROWsLib;
 using System;
 using System.Collections.Generic;

@@ -4,11 +4,11 @@ using NotificationsExtensions;
 using NotificationsExtensions.Toasts;
 using NotificationsExtensions.Tiles;
 using ALNEROApiLib;
-using ALNEROConsole.Models;
-using ALNEROConsole.Models.Listeners;
-using ALNEROConsole.Utils;
-using ALNEROConsole.Utils.Alerts;
-using ALNEROConsole.Utils.NativeUtils;
+using BridaRex.Models;
+using BridaRex.Models.Listeners;
+using BridaRex.Utils;
+using BridaRex.Utils.Alerts;
+using static BridaRex.Utils.NativeUtils;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -23,6 +23,9 @@ using XmlDocument = Windows.Data.Xml.Dom.XmlDocument;
 
 namespace CallaVel.COM.Classes
 {
+    // ALNEROConsole is the console's older root name for BridaRex.
+    using ALNEROConsole = BridaRex;
+
     /// <summary>
     /// COM-visible toast manager. Start registers with the alert pool and the click activator; each
     /// pool notification turns pending alerts into Windows toasts.

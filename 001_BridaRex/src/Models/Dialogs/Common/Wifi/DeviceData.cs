@@ -1,5 +1,4 @@
 using BridaRex.Utils;
-using BridaRex.Utils.Kits;
 
 namespace BridaRex.Models.Dialogs.Common.Wifi
 {

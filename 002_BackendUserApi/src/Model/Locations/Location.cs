@@ -1,0 +1,11 @@
+using System.Runtime.Serialization;
+
+namespace Backend.UserApi.Model.Locations
+{
+	[DataContract]
+	public class Location
+	{
+		[DataMember(Name = "name")]
+		public string Name { get; set; }
+	}
+}

@@ -1,0 +1,16 @@
+using System.Windows;
+
+namespace BridaRex.Utils
+{
+    static class WindowsUtils
+    {
+        /// <summary>
+        /// The window dialogs are shown over: the application's main window, or null when there is
+        /// none yet (the dialog is then shown without an owner).
+        /// </summary>
+        public static Window GetOwner()
+        {
+            return Application.Current?.MainWindow;
+        }
+    }
+}

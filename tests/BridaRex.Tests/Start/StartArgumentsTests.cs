@@ -1,0 +1,51 @@
+using BridaRex.Models.Common;
+using BridaRex.Utils;
+using Xunit;
+
+namespace BridaRex.Tests.Start
+{
+    // The console's command line as App's start reads it (StartArguments over ProcessUtils.ProcessCommandArgs).
+    public class StartArgumentsTests
+    {
+        private const string HomeConsoleMutex = "Local\\{9DD777AF-DC70-4EA3-8E70-CD30BF1592DA}";
+
+        [Fact]
+        public void AnAppModeRunsOnItsOwnMutex()
+        {
+            string[] args = { "/WifiAudit:UseCache", "/App:Audit" };
+
+            Assert.Equal("/App:Audit", StartArguments.GetMode(args));
+            Assert.Equal("Local\\{3EC366BB-2E3C-4200-91DA-40A24E507291}", StartArguments.GetMutexName(args));
+        }
+
+        [Theory]
+        [InlineData]
+        [InlineData("/Home:Show:Wifi")]
+        [InlineData("/App:FirstTime")]
+        [InlineData("/app:audit")]
+        public void AnyOtherStartIsTheHomeConsole(params string[] args)
+        {
+            Assert.Null(StartArguments.GetMode(args));
+            Assert.Equal(HomeConsoleMutex, StartArguments.GetMutexName(args));
+        }
+
+        [Fact]
+        public void ShowSwitchesMapToTheirTokenOrFrameOnlyWhenSpelledExactly()
+        {
+            Assert.Equal(MessengerTokens.Tokens.DASHBOARD_WIFI, StartArguments.HomeTokens["/Home:Show:Wifi"]);
+            Assert.Equal(ConfigFramesIds.CONFIG_FRAMES.APP_CONTROL, StartArguments.ConfigFrames["/Config:Show:AppCtrl"]);
+            Assert.False(StartArguments.HomeTokens.ContainsKey("/home:show:wifi"));
+            // No dashboard view for the antivirus in the console.
+            Assert.False(StartArguments.HomeTokens.ContainsKey("/Home:Show:Av"));
+        }
+
+        [Fact]
+        public void ValueSwitchesGiveTheTextAfterThemOrNull()
+        {
+            string[] args = { "/App:Audit", "/WifiAudit:SSID:Home Net" };
+
+            Assert.Equal("Home Net", StartArguments.GetValue(args, "/WifiAudit:SSID:"));
+            Assert.Null(StartArguments.GetValue(args, "/action:"));
+        }
+    }
+}

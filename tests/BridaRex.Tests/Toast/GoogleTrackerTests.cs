@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using BridaRex.Utils;
+using ConsoleCommonGlobalModels.Utils;
+using ConsoleCommonWpfLib.Utils.COM;
+using Xunit;
+
+namespace BridaRex.Tests.Toast
+{
+    // GoogleTrackCom as the COM host drives it: the hits GoogleTracker builds and posts, and the
+    // queue of hits kept while the analytics service does not answer.
+    [Collection("Screens")]
+    public class GoogleTrackerTests : IDisposable
+    {
+        private readonly HttpListener server = new HttpListener();
+        private readonly List<string> hits = new List<string>();
+        private readonly string url;
+
+        public GoogleTrackerTests()
+        {
+            url = "http://127.0.0.1:" + FreePort() + "/collect/";
+            server.Prefixes.Add(url);
+            server.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        HttpListenerContext c = server.GetContext();
+                        using (var reader = new StreamReader(c.Request.InputStream))
+                        {
+                            string hit = reader.ReadToEnd();
+                            lock (hits)
+                                hits.Add(hit);
+                        }
+                        c.Response.Close();
+                    }
+                }
+                catch (Exception) { }
+            }) { IsBackground = true }.Start();
+        }
+
+        public void Dispose()
+        {
+            server.Close();
+        }
+
+        private static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        /// <summary>The first hit received that holds the text; hits arrive in any order, each on its own thread.</summary>
+        private string Hit(string containing)
+        {
+            for (int i = 0; i < 200; i++, Thread.Sleep(50))
+                lock (hits)
+                    if (hits.Any(h => h.Contains(containing)))
+                        return hits.First(h => h.Contains(containing));
+            return null;
+        }
+
+        private static ILookup<string, string> Fields(string hit)
+        {
+            return hit.Split('&').Where(p => p.Length > 0).Select(p => p.Split(new[] { '=' }, 2)).ToLookup(p => p[0], p => p[1]);
+        }
+
+        [Fact]
+        public void AnEventHitCarriesTheTrackingIdOfThePropertyAndOnlyTheFieldsGiven()
+        {
+            ToastHost.Start(url);
+            var tracker = new GoogleTrackCom();
+
+            tracker.trackEvent("AnalyticsDefaultProperty", "ACTIONS", "ACTION_TEST", "label", "7");
+            tracker.trackEvent("AnalyticsDefaultProperty", "ACTIONS", "ACTION_BARE", "", "");
+
+            var full = Fields(Hit("ea=ACTION_TEST"));
+            Assert.Equal(new[] { "1", "UA-1000-1", "event", "ACTIONS", "label", "7" },
+                         new[] { "v", "tid", "t", "ec", "el", "ev" }.Select(k => full[k].Single()));
+            var bare = Fields(Hit("ea=ACTION_BARE"));
+            Assert.False(bare.Contains("el") || bare.Contains("ev"));
+        }
+
+        [Fact]
+        public void ACallWithoutTrackingIdIsRefusedAndAnUnknownPropertySendsToTheFallbackId()
+        {
+            ToastHost.Start(url);
+            var tracker = new GoogleTrackCom();
+
+            Assert.Throws<ArgumentNullException>(() => tracker.trackPage(null, "HOME", "/home", "Home"));
+            tracker.trackPage("NoSuchProperty", "HOME", "/home", "Home");
+
+            Assert.Equal("UA-00000000-0", Fields(Hit("t=pageview"))["tid"].Single());
+        }
+
+        [Fact]
+        public void AHitTheServiceDoesNotTakeIsQueuedUnderTheRetryPropertyAndSentAfterTheNextGoodHit()
+        {
+            ToastHost.Start("http://127.0.0.1:" + FreePort() + "/collect");
+            var tracker = new GoogleTrackCom();
+            var pendings = GoogleTrackerPendings.Instance();
+            while (pendings.GetPendingItem() != null)
+                pendings.Remove(pendings.GetPendingItem());
+
+            tracker.trackException("AnalyticsDefaultProperty", "queued failure", true);
+            GoogleTrackerPendingsItem queued = null;
+            for (int i = 0; i < 100 && queued == null; i++, Thread.Sleep(50))
+                queued = pendings.GetPendingItem();
+
+            Assert.NotNull(queued);
+            Assert.Contains("tid=UA-1000-9", queued.Url);
+            Assert.Contains("dh=queued failure", queued.Url);
+
+            ToastHost.Start(url);
+            tracker.trackException("AnalyticsDefaultProperty", "good", false);
+
+            Assert.NotNull(Hit("dh=good"));
+            Assert.Equal(queued.Url, Hit("dh=queued failure"));
+            for (int i = 0; i < 100 && pendings.GetPendingItem() != null; i++)
+                Thread.Sleep(50);
+            Assert.Null(pendings.GetPendingItem());
+        }
+    }
+}
