@@ -19,13 +19,21 @@ namespace BridaRex.Tests.Console
                 key.SetValue(RegistryKeys.InstallPath, "/opt/product/");
                 key.SetValue(RegistryKeys.Language, "es-ES");
             }
-            string cad = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Company\\Product";
+            try
+            {
+                string cad = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Company\\Product";
 
-            Assert.Equal(cad, ProductPaths.getCommonAppDataPath());
-            Assert.Equal(cad + "\\res\\Current\\raw\\PSPanels.dat", ProductPaths.getPanelsPath(""));
-            Assert.Equal(cad + "\\res\\X\\raw\\PSProductInfo.xml", ProductPaths.getProductInfoPath("X"));
-            Assert.Equal("/opt/product/", ProductPaths.getProductPath());
-            Assert.Equal("es-ES", ProductPaths.getProductLang());
+                Assert.Equal(cad, ProductPaths.getCommonAppDataPath());
+                Assert.Equal(cad + "\\res\\Current\\raw\\PSPanels.dat", ProductPaths.getPanelsPath(""));
+                Assert.Equal(cad + "\\res\\X\\raw\\PSProductInfo.xml", ProductPaths.getProductInfoPath("X"));
+                Assert.Equal("/opt/product/", ProductPaths.getProductPath());
+                Assert.Equal("es-ES", ProductPaths.getProductLang());
+            }
+            finally
+            {
+                // Mono's machine registry outlives the run.
+                Registry.LocalMachine.DeleteSubKeyTree(keyPath, false);
+            }
         }
     }
 }

@@ -35,6 +35,8 @@ namespace BridaRex.Tests.Start
             Assert.Equal(MessengerTokens.Tokens.DASHBOARD_WIFI, StartArguments.HomeTokens["/Home:Show:Wifi"]);
             Assert.Equal(ConfigFramesIds.CONFIG_FRAMES.APP_CONTROL, StartArguments.ConfigFrames["/Config:Show:AppCtrl"]);
             Assert.False(StartArguments.HomeTokens.ContainsKey("/home:show:wifi"));
+            // The toast manager's VPN switch, which ProcessCommandArgs does not list.
+            Assert.Equal(MessengerTokens.Tokens.DASHBOARD_VPN, StartArguments.HomeTokens["/Home:Show:VPN"]);
             // No dashboard view for the antivirus in the console.
             Assert.False(StartArguments.HomeTokens.ContainsKey("/Home:Show:Av"));
         }

@@ -113,9 +113,17 @@ namespace BridaRex.Tests.Toast
                 pendings.Remove(pendings.GetPendingItem());
 
             tracker.trackException("AnalyticsDefaultProperty", "queued failure", true);
+            // Hits that other tests' VPN managers still send while shutting down may be queued too.
             GoogleTrackerPendingsItem queued = null;
             for (int i = 0; i < 100 && queued == null; i++, Thread.Sleep(50))
+            {
                 queued = pendings.GetPendingItem();
+                if (queued != null && !queued.Url.Contains("dh=queued failure"))
+                {
+                    pendings.Remove(queued);
+                    queued = null;
+                }
+            }
 
             Assert.NotNull(queued);
             Assert.Contains("tid=UA-1000-9", queued.Url);
@@ -126,9 +134,9 @@ namespace BridaRex.Tests.Toast
 
             Assert.NotNull(Hit("dh=good"));
             Assert.Equal(queued.Url, Hit("dh=queued failure"));
-            for (int i = 0; i < 100 && pendings.GetPendingItem() != null; i++)
+            for (int i = 0; i < 100 && pendings.GetPendingItem()?.Url == queued.Url; i++)
                 Thread.Sleep(50);
-            Assert.Null(pendings.GetPendingItem());
+            Assert.NotEqual(queued.Url, pendings.GetPendingItem()?.Url);
         }
     }
 }

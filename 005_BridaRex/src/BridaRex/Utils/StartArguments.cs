@@ -43,7 +43,14 @@ namespace BridaRex.Utils
             { HomeCmdArguments.PROCESS_ARGUMENT_DASH_TOOL_SECDELETE, MessengerTokens.Tokens.DASHBOARD_DELETESECURE },
             { HomeCmdArguments.PROCESS_ARGUMENT_DASH_TECH_SUPPORT, MessengerTokens.Tokens.TECH_SUPPORT },
             { HomeCmdArguments.PROCESS_ARGUMENT_ABOUT, MessengerTokens.Tokens.ABOUT },
+            // Sent by the toast manager's VPN actions (ToastActivationActions); ProcessCommandArgs has no constant for it.
+            { "/Home:Show:VPN", MessengerTokens.Tokens.DASHBOARD_VPN },
         };
+
+        /// <summary>
+        /// The VPN login, after "/Home:Show:VPN" in the toast manager's LoginVPN action.
+        /// </summary>
+        public const string VPN_LOGIN = "/VPN:Login";
 
         public static readonly Dictionary<string, ConfigFramesIds.CONFIG_FRAMES> ConfigFrames = new Dictionary<string, ConfigFramesIds.CONFIG_FRAMES>
         {

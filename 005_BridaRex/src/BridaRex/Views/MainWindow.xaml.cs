@@ -36,6 +36,8 @@ namespace BridaRex.Views
             Messenger.Default.Register<ConfigInitMessage>(this, ShowConfig);
             Messenger.Default.Register<CommandLineRefreshMessage>(this, msg => ApplyArguments(CommandLineRefreshMessage.CommandParams));
             Messenger.Default.Register<GlobalActionMessage>(this, GlobalAction);
+            Messenger.Default.Register<InAppShopInitMessage>(this, msg => Navigate(Tokens.DASHBOARD_INAPPSHOP));
+            Messenger.Default.Register<InAppUpsellingInitMessage>(this, msg => Navigate(Tokens.DASHBOARD_INAPPUPSEL));
 
             Messenger.Default.Register<AddAllowDenyDomainsInitMessage>(this, msg => OpenDialog(msg, () => new AddAllowDenyDomainsDialogView()));
             Messenger.Default.Register<AddEditCategoryExtensionInitMessage>(this, msg => OpenDialog(msg, () => new AddEditCatExtensionDialogView()));
@@ -73,6 +75,8 @@ namespace BridaRex.Views
                     OpenDialog(new TunepCleanDialogView());
                 else if (arg == PROCESS_ARGUMENT_ROOT_BOOT_PROG_MGR)
                     OpenDialog(new TuneupProgramStartupMgrDialogView());
+                else if (arg == StartArguments.VPN_LOGIN)
+                    OpenDialog(new VPNLoginDialogView());
             }
         }
 
