@@ -8,7 +8,6 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Threading;
-using BridaRex.Models;
 using BridaRex.Utils;
 using NdkCoreApiLib;
 using NdkHost;
@@ -118,14 +117,11 @@ namespace VpnManagerExample
             {
                 { "ExternalToolsProperty", "UA-1000-3" }, { "AnalyticsPASProperty", "UA-1000-4" }, { "HasMyAccount", false }
             };
-            // The licence grants the free VPN plan.
-            var licensed = new DictionaryEx<string, ProductInfoModel.LicensedProperty>();
-            licensed.SetDefaultValue(new ProductInfoModel.LicensedProperty());
-            licensed["VPN"] = new ProductInfoModel.LicensedProperty { Enabled = true, VersionType = (long)VPNProd.Free };
-            global.ProductInfoData.ProductPropertiesWithLicenseMerged = licensed;
 
+            // Nothing here loads a licence, so the licence-gated jobs (GetCountries, Activate,
+            // GetTrafficInfo) answer 3 "Module vpn not enabled" and no tunnel is started.
             vpn.Start();
-            Console.WriteLine("Start: done");
+            Console.WriteLine("Start: done (no licence loaded: the VPN module is not enabled)");
             var status = new PrintingListener("status");
             var traffic = new PrintingListener("traffic");
             vpn.AddStatusConnectionChange(status);
@@ -161,7 +157,7 @@ namespace VpnManagerExample
             deactivate.Wait();
             Console.WriteLine("GetStatus() = " + vpn.GetStatus());
 
-            Console.WriteLine("-- error path: a country the locations do not hold");
+            Console.WriteLine("-- error path: a country the locations do not hold (the licence check answers before the country is looked up)");
             var atlantis = new PrintingListener("Activate Atlantis");
             vpn.Activate(atlantis, Options("SourceName", "VpnManagerExample", "ActivationCountry", "Atlantis"));
             atlantis.Wait();

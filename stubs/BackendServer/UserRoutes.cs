@@ -29,8 +29,9 @@ public sealed partial class StandInServer
     /// <summary>Location names served by user/locations and accepted by user/provide.</summary>
     public List<string> Locations { get; } = new() { "us", "de", "gb", "jp" };
 
-    /// <summary>Traffic each user may use (rx + tx bytes); null means unlimited.</summary>
-    public long? TrafficLimit { get; set; }
+    /// <summary>Traffic each user may use (rx + tx bytes): the free allowance unless a test sets
+    /// another; null (a test's own setting) means unlimited.</summary>
+    public long? TrafficLimit { get; set; } = 500L * 1024 * 1024;
 
     /// <summary>Feedback texts received through user/feedback.</summary>
     public List<string> Feedback { get; } = new();

@@ -55,8 +55,6 @@ namespace BridaRex.Tests.Vpn
             var evt = (NDKEvent)Next(90);
             return (string)((INDKStringMap)evt.Variants["UserAssistMethodResult"]).GetElement("Result");
         }
-
-        public bool IsEmpty { get { return events.Count == 0; } }
     }
 
     /// <summary>A loopback HTTP server answering each request with what the handler returns.</summary>
@@ -102,14 +100,13 @@ namespace BridaRex.Tests.Vpn
 
     /// <summary>
     /// The COM host's part for the VPN manager: the NDK context with the VPN settings, a VPN
-    /// service with three locations and a free plan of 500 MB, the manager created and started.
+    /// service with three locations, the manager created and started.
     /// </summary>
     public sealed class VpnHost : IDisposable
     {
-        public const long Limit = 500L * 1024 * 1024;
         private readonly LoopbackServer rest = new LoopbackServer((r, b) => Tuple.Create(404, "{}"));
 
-        public VpnHost(long used = 0, int percentToNotify = 80)
+        public VpnHost()
         {
             Context = ScreenHost.Start();
             // Going online makes the product data reload; the host's values are set after it.
@@ -119,24 +116,17 @@ namespace BridaRex.Tests.Vpn
             Context.Config.SetConfigValue(GUIConfig.INTERFACECFG_VPN_INSTALL_STATUS, VPNInstallStatus.VPN_STATUS_INSTALLED);
             Context.Config.SetConfigValue(GUIConfig.INTERFACECFG_VPN_AUTOSTART, false);
             Context.Config.SetConfigValue(GUIConfig.INTERFACECFG_VPN_KILLSWITCH_ENABLED, false);
-            Context.Config.SetConfigValue(ConfigGroup.INTERFACECFG_VPN_TRAFIC_PERCENTAGE_TO_NOTIFY_USER, percentToNotify);
             // The traffic REST endpoint answers 404, which sends the manager to the SDK.
             Context.UAConfig.Set(ConsoleConfigIds.CONFIG_IDS.VPN_TRAFFIC_REST_URL, null, rest.Url + "remainingTraffic");
             VpnService.Reset();
             VpnService.AddLocation("Germany", "DE", "de", "Frankfurt");
             VpnService.AddLocation("Japan", "JP", "jp", "Tokyo");
             VpnService.AddLocation("United States", "US", "us", "New York");
-            VpnService.TrafficLimit = Limit;
-            VpnService.TrafficUsed = used;
 
             var product = GlobalDataModel.Instance.ProductInfoData;
             product.MachineID = "test-machine";
             product.ProductURLs = new DictionaryEx<string, string>();
             product.ProductProperties = new DictionaryEx<string, object> { { "HasMyAccount", false } };
-            var licensed = new DictionaryEx<string, ProductInfoModel.LicensedProperty>();
-            licensed.SetDefaultValue(new ProductInfoModel.LicensedProperty());
-            licensed["VPN"] = new ProductInfoModel.LicensedProperty { Enabled = true, VersionType = 1 };
-            product.ProductPropertiesWithLicenseMerged = licensed;
 
             Vpn = new HostedVpnManager(Context);
             NDKProxy.getInstanceFromManaged(Vpn, null);

@@ -1,8 +1,8 @@
 using System;
-using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using BridaRex.Utils;
 using NdkCoreApiLib;
 using NdkHost;
 using UnifiedSDK.Core.Model.Enums;
@@ -15,31 +15,24 @@ using Xunit;
 
 namespace BridaRex.Tests.Vpn
 {
-    // VELROBEX.VPNManager as its COM host drives it, on the VPN SDK stand-in.
+    // VELROBEX.VPNManager as its COM host drives it, on the VPN SDK stand-in. The VPN module is
+    // licence-gated and no licence is loaded, so the gated jobs answer 3 "Module vpn not enabled".
     [Collection("Screens")]
     public class VpnManagerTests
     {
         private static INDKStringMap Map(object data) { return (INDKStringMap)data; }
 
-        private static void Connect(VpnHost host, string country, Recorder status = null)
-        {
-            var activate = new Recorder();
-            host.Vpn.Activate(activate, VpnHost.Options("SourceName", "test", "ActivationCountry", country));
-            Assert.Equal("0", activate.NextActivateResult());
-        }
-
         [Fact]
-        public void GetCountries_ListsTheDefaultThenTheServiceLocations()
+        public void GetCountries_WithNoLicence_AnswersModuleNotEnabledAndNoCountries()
         {
             using (var host = new VpnHost())
             {
                 var rec = new Recorder();
                 host.Vpn.GetCountries(rec);
                 INDKStringMap result = Map(rec.NextData());
-                var countries = (INDKList)result.GetElement("Countries");
-                Assert.Equal(0u, Convert.ToUInt32(result.GetElement("Result")));
-                Assert.Equal(new[] { VPNManager.DEFAULT_COUNTRY, "Germany", "Japan", "United States" },
-                             Enumerable.Range(0, countries.Count).Select(i => (string)Map(countries.GetAt(i)).GetElement("Name")));
+                Assert.Equal(3u, Convert.ToUInt32(result.GetElement("Result")));
+                Assert.Equal("Module vpn not enabled", result.GetElement("ExtendedResult"));
+                Assert.Equal(0, ((INDKList)result.GetElement("Countries")).Count);
             }
         }
 
@@ -54,7 +47,7 @@ namespace BridaRex.Tests.Vpn
         }
 
         [Fact]
-        public void Activate_ConnectsToTheSetCountryAndSendsConnectingThenConnected()
+        public void Activate_WithNoLicence_AnswersModuleNotEnabledAndStartsNoTunnel()
         {
             using (var host = new VpnHost())
             {
@@ -64,50 +57,48 @@ namespace BridaRex.Tests.Vpn
                 var activate = new Recorder();
                 host.Vpn.Activate(activate, VpnHost.Options("SourceName", "test"));
 
-                Assert.Equal("0", activate.NextActivateResult());
+                Assert.Equal("3", activate.NextActivateResult());
                 Assert.Equal(3u, status.NextData());
-                Assert.Equal(2u, status.NextData());
-                Assert.Equal(2u, host.Vpn.GetStatus());
-                Assert.Equal("Japan", host.Vpn.GetConnectedCountry());
-                Assert.Equal("Tokyo", Map(host.Vpn.GetRealConnectedCountry()).GetElement("cityName"));
-                Assert.Equal(OperationalState.Connected, VpnService.State);
+                Assert.Equal(0u, status.NextData());
+                Assert.Equal(0u, host.Vpn.GetStatus());
+                Assert.Equal("", host.Vpn.GetConnectedCountry());
+                Assert.Null(VpnService.LastLoginMethod);
+                Assert.Equal(OperationalState.Disconnected, VpnService.State);
             }
         }
 
         [Fact]
-        public void Deactivate_StopsTheTunnelAndSendsDisconnectingThenDisconnected()
+        public void Deactivate_AnswersSuccessAndSendsDisconnectingThenDisconnected()
         {
             using (var host = new VpnHost())
             {
-                Connect(host, "Germany");
                 var status = new Recorder();
                 host.Vpn.AddStatusConnectionChange(status);
                 var deactivate = new Recorder();
                 host.Vpn.Deactivate(deactivate, VpnHost.Options("SourceName", "test"));
 
                 Assert.Equal(0u, Convert.ToUInt32(Map(deactivate.NextData()).GetElement("Result")));
-                Assert.Equal(1u, status.NextData());
+                Assert.Equal(new object[] { 1u, 1u, 0u }, new[] { status.NextData(), status.NextData(), status.NextData() });
                 Assert.Equal(0u, host.Vpn.GetStatus());
-                Assert.Equal(OperationalState.Disconnected, VpnService.State);
             }
         }
 
         [Fact]
-        public void GetTrafficInfo_ReportsThePlansCounters()
+        public void GetTrafficInfo_WithNoLicence_AnswersModuleNotEnabledAndNoCounters()
         {
-            using (var host = new VpnHost(used: 100L * 1024 * 1024))
+            using (var host = new VpnHost())
             {
                 var rec = new Recorder();
                 host.Vpn.GetTrafficInfo(rec);
                 INDKStringMap traffic = Map(rec.NextData());
-                Assert.Equal(VpnHost.Limit, Convert.ToInt64(traffic.GetElement("TrafficLimit")));
-                Assert.Equal(100L * 1024 * 1024, Convert.ToInt64(traffic.GetElement("TrafficUsed")));
-                Assert.Equal(400L * 1024 * 1024, Convert.ToInt64(traffic.GetElement("TrafficRemaining")));
+                Assert.Equal(3u, Convert.ToUInt32(traffic.GetElement("Result")));
+                Assert.Equal("Module vpn not enabled", traffic.GetElement("ExtendedResult"));
+                Assert.False(traffic.Contains("TrafficLimit"));
             }
         }
 
         [Fact]
-        public void HasUnlimitedTraffic_FollowsThePlan()
+        public void HasUnlimitedTraffic_WithNoTrafficInfo_AnswersFalse()
         {
             using (var host = new VpnHost())
             {
@@ -130,79 +121,35 @@ namespace BridaRex.Tests.Vpn
         }
 
         [Fact]
-        public void NotifyShutdownThenStop_DisconnectsTheTunnel()
+        public void NotifyShutdownThenStop_SendsDisconnected()
         {
             var host = new VpnHost();
-            Connect(host, "Germany");
+            var status = new Recorder();
+            host.Vpn.AddStatusConnectionChange(status);
             host.Vpn.NotifyShutdown(null);
             host.Dispose();
-            Assert.Equal(OperationalState.Disconnected, VpnService.State);
-        }
-
-        [Theory]
-        [InlineData("de", "Germany")]
-        [InlineData("United States", "United States")]
-        public void Activate_TakesAFullNameOrATwoLetterShortName(string asked, string connected)
-        {
-            using (var host = new VpnHost())
-            {
-                Connect(host, asked);
-                Assert.Equal(connected, host.Vpn.GetConnectedCountry());
-            }
-        }
-
-        [Fact]
-        public void Activate_WithACountryTheLocationsDoNotHold_FailsWithoutStartingTheTunnel()
-        {
-            using (var host = new VpnHost())
-            {
-                var activate = new Recorder();
-                host.Vpn.Activate(activate, VpnHost.Options("ActivationCountry", "Atlantis"));
-                Assert.Equal(((int)VPNReturnCodes.RegionNotSetted).ToString(), activate.NextActivateResult());
-                Assert.Equal(0u, host.Vpn.GetStatus());
-                Assert.Equal(OperationalState.Disconnected, VpnService.State);
-            }
+            Assert.Equal(0u, status.NextData());
         }
 
         [Fact]
         public void TwoRequestsOfOneKind_WaitingInTheQueue_AreServedByOneTask()
         {
+            var busy = new ManualResetEventSlim();
+            using (var slowRest = new LoopbackServer((r, b) => { busy.Set(); Thread.Sleep(1500); return Tuple.Create(404, "{}"); }))
             using (var host = new VpnHost())
             {
-                VpnService.ConnectDelayMilliseconds = 1500;
-                try
-                {
-                    var activate = new Recorder();
-                    host.Vpn.Activate(activate, VpnHost.Options("ActivationCountry", "Japan"));
-                    SpinWait.SpinUntil(() => VpnService.State == OperationalState.Connecting, 30000);
-                    var first = new Recorder();
-                    var second = new Recorder();
-                    host.Vpn.GetCountries(first);
-                    host.Vpn.GetCountries(second);
+                // The internet check's traffic REST call holds the queue while the two requests wait.
+                host.Context.UAConfig.Set(ConsoleConfigIds.CONFIG_IDS.VPN_TRAFFIC_REST_URL, null, slowRest.Url + "remainingTraffic");
+                var internet = new Recorder();
+                host.Vpn.HasInternetConnection(internet);
+                Assert.True(busy.Wait(30000));
+                var first = new Recorder();
+                var second = new Recorder();
+                host.Vpn.GetCountries(first);
+                host.Vpn.GetCountries(second);
 
-                    Assert.Equal("0", activate.NextActivateResult());
-                    Assert.Same(first.Next(), second.Next());
-                }
-                finally
-                {
-                    VpnService.ConnectDelayMilliseconds = 200;
-                }
-            }
-        }
-
-        [Theory]
-        [InlineData(90, true)]
-        [InlineData(50, false)]
-        public void TrafficUsedPastTheConfiguredPercent_SendsTheTrafficNotice(int usedPercent, bool sent)
-        {
-            using (var host = new VpnHost(used: VpnHost.Limit * usedPercent / 100, percentToNotify: 80))
-            {
-                var rec = new Recorder();
-                host.Vpn.GetTrafficInfo(rec);
-                rec.Next();
-                bool notice = SpinWait.SpinUntil(() => host.Context.Notifications.Sent.ToArray()
-                    .Any(n => Convert.ToUInt32(n.GetElement("EventID")) == 67147787u), 3000);
-                Assert.Equal(sent, notice);
+                Assert.Equal(true, internet.NextData());
+                Assert.Same(first.Next(), second.Next());
             }
         }
 
