@@ -339,7 +339,6 @@ namespace VELROBEX
                                                 // The credential's route data is kept to look up the
                                                 // connected server's country and city after success.
                                                 currentServerCountry = getCredentialsRes.Credentials.HydraRoutesJson;
-                                                lastVpnCountryIdSuccessActivated = node.LocationId;
                                             }
                                         }
                                     }
@@ -577,7 +576,7 @@ namespace VELROBEX
                         {
                             hr = COMUtils.CallMethod(() =>
                             {
-                                listener.Receive(evt);
+                                listener.Notify(evt);
                             });
                             if (COMUtils.SUCCEEDED(hr))
                             {

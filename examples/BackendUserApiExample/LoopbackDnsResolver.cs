@@ -1,6 +1,6 @@
-// Stand-in for the DNS resolver that the library's caller hands in (the host program's). It answers
-// address literals and "localhost" only, so no lookup leaves this machine; any other name fails as
-// not found.
+// The example's DNS resolver: the library takes its resolver from its caller, and the example hands
+// in this one. It answers address literals and "localhost" only, so no lookup leaves this machine;
+// any other name fails as not found.
 using System.Net;
 using System.Net.Sockets;
 using Backend.UserApi.Model.Network;

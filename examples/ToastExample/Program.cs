@@ -11,6 +11,7 @@ using System.Threading;
 using GenericListener = BridaRex.Models.Listeners.GenericListener;
 using BridaRex.Utils;
 using CallaVel.COM.Classes;
+using ConsoleCommonGlobalModels.Utils;
 using ConsoleCommonWpfLib.Utils.COM;
 using NdkCoreApiLib;
 using NdkHost;
@@ -76,6 +77,11 @@ namespace ToastExample
                 { "AnalyticsNotificationsProperty", "UA-1000-2" },
                 { "AnalyticsConnectionRetriesProperty", "UA-1000-9" },
             };
+
+            // Hits queued on disk by earlier runs would go out after each good hit: empty the queue first.
+            var pendings = GoogleTrackerPendings.Instance();
+            while (pendings.GetPendingItem() != null)
+                pendings.Remove(pendings.GetPendingItem());
 
             Console.WriteLine("== ToastManager: alert groups to toasts");
             FillAlertPool(host.AlertPool);

@@ -4,10 +4,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
-using System.Windows.Threading;
 using BridaRex.Utils;
 using NdkCoreApiLib;
 using NdkHost;
@@ -91,8 +89,9 @@ namespace VpnManagerExample
             host.Config.SetConfigValue(GUIConfig.INTERFACECFG_VPN_KILLSWITCH_ENABLED, false);
             host.Config.SetConfigValue(ConfigGroup.INTERFACECFG_VPN_TRAFIC_PERCENTAGE_TO_NOTIFY_USER, 80);
             host.Config.SetConfigValue(VpnConfigEntryId.VPN_CONFIG_KEEP_SESSION_ALIVE, 5);
-            // The traffic REST endpoint has no stand-in route: its 404 sends the manager to the SDK.
-            host.UAConfig.Set(ConfigId("VPN_TRAFFIC_REST_URL"), null, server + "/vpn/remainingTraffic");
+            // The traffic REST endpoint (console setting VPN_TRAFFIC_REST_URL, id 28022) has no
+            // stand-in route: its 404 sends the manager to the SDK.
+            host.UAConfig.Set(28022, null, server + "/vpn/remainingTraffic");
             OAuth(host, ConfigurationUtilsHelper.UTILS_CONFIG_TYPE.UTILS_CONFIG_OAUTH_CLIENT_ID, "example-client");
             OAuth(host, ConfigurationUtilsHelper.UTILS_CONFIG_TYPE.UTILS_CONFIG_OAUTH_CLIENT_SECRET, "example-secret");
             OAuth(host, ConfigurationUtilsHelper.UTILS_CONFIG_TYPE.UTILS_CONFIG_WEB_OAUTH_SERVER, server);
@@ -104,11 +103,15 @@ namespace VpnManagerExample
             VpnService.TrafficLimit = 500L * 1024 * 1024;
             VpnService.TrafficUsed = 120L * 1024 * 1024;
 
-            // The COM host creates the class on its thread, which has a dispatcher, and starts the
-            // process-wide NDK proxy with the context the class exposes.
+            // The COM host creates the class on its thread, which has a dispatcher; Start hands the
+            // context the class exposes to the process-wide NDK proxy.
+            // Nothing here loads a licence, so the licence-gated jobs (GetCountries, Activate,
+            // GetTrafficInfo) answer 3 "Module vpn not enabled" and no tunnel is started.
             Console.WriteLine("== VELROBEX.VPNManager");
             var vpn = new HostedVpnManager(host);
-            HandInContext(vpn, Dispatcher.CurrentDispatcher);
+            vpn.Start();
+            Console.WriteLine("Start: done (no licence loaded: the VPN module is not enabled)");
+            // The product data reads the NDK, so it is set once Start has handed the context in.
             var global = GlobalDataModel.Instance;
             global.ServiceHealthData.PlatformServiceOnline = true;
             global.ProductInfoData.MachineID = "example-machine";
@@ -117,11 +120,6 @@ namespace VpnManagerExample
             {
                 { "ExternalToolsProperty", "UA-1000-3" }, { "AnalyticsPASProperty", "UA-1000-4" }, { "HasMyAccount", false }
             };
-
-            // Nothing here loads a licence, so the licence-gated jobs (GetCountries, Activate,
-            // GetTrafficInfo) answer 3 "Module vpn not enabled" and no tunnel is started.
-            vpn.Start();
-            Console.WriteLine("Start: done (no licence loaded: the VPN module is not enabled)");
             var status = new PrintingListener("status");
             var traffic = new PrintingListener("traffic");
             vpn.AddStatusConnectionChange(status);
@@ -199,20 +197,6 @@ namespace VpnManagerExample
         static void OAuth(ApplicationContext host, ConfigurationUtilsHelper.UTILS_CONFIG_TYPE id, string value)
         {
             host.Configuration.Values[Tuple.Create(0, (int)id)] = value;
-        }
-
-        /// <summary>Id of a console setting (the ids are the program's own, not public).</summary>
-        static object ConfigId(string name)
-        {
-            Type ids = typeof(VPNManager).Assembly.GetType("BridaRex.Utils.ConsoleConfigIds+CONFIG_IDS");
-            return Enum.Parse(ids, name);
-        }
-
-        /// <summary>What the COM host's own start does: the process-wide NDK proxy takes the host's context.</summary>
-        static void HandInContext(object outer, Dispatcher dispatcher)
-        {
-            Type proxy = typeof(VPNManager).Assembly.GetType("BridaRex.Utils.NDKProxy");
-            proxy.GetMethod("getInstanceFromManaged", BindingFlags.Public | BindingFlags.Static).Invoke(null, new object[] { outer, dispatcher });
         }
     }
 }

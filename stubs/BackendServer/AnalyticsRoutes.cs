@@ -5,18 +5,18 @@ namespace BackendServer;
 public sealed partial class StandInServer
 {
     /// <summary>Bodies of the analytics hits received, in arrival order.</summary>
-    public List<string> AnalyticsHits { get; } = new();
+    private readonly List<string> analyticsHits = new();
 
     private void AddAnalyticsRoutes()
     {
         Routes["POST /collect"] = r =>
         {
-            lock (sync) AnalyticsHits.Add(r.Body);
+            lock (sync) analyticsHits.Add(r.Body);
             return new Reply(200, "", "text/plain");
         };
         Routes["GET /collect"] = r =>
         {
-            lock (sync) return new Reply(200, string.Join("\n", AnalyticsHits), "text/plain");
+            lock (sync) return new Reply(200, string.Join("\n", analyticsHits), "text/plain");
         };
     }
 }

@@ -1,8 +1,6 @@
 // Stand-in for the authorization server (a sign-in service): the OAuth 2.0 token endpoint the
 // authorization COM class posts to. It answers the password, client-credentials and refresh-token
 // grants from what the form carries; refresh tokens it issued are kept, used ones are revoked.
-using System.Text;
-
 namespace BackendServer;
 
 public sealed partial class StandInServer
@@ -11,7 +9,7 @@ public sealed partial class StandInServer
     private readonly Dictionary<string, (string Client, string? Scope)> refreshTokens = new();
 
     /// <summary>Seconds an issued access token lives.</summary>
-    public int AccessTokenLifetime { get; set; } = 3600;
+    private const int AccessTokenLifetime = 3600;
 
     private void AddOAuthRoutes()
     {
@@ -23,13 +21,6 @@ public sealed partial class StandInServer
         var form = request.Form;
         string? client = form["client_id"];
         string? secret = form["client_secret"];
-        string? basic = request.Headers["Authorization"];
-        if (basic != null && basic.StartsWith("Basic ", StringComparison.Ordinal))
-        {
-            string[] pair = Encoding.UTF8.GetString(Convert.FromBase64String(basic[6..])).Split(':', 2);
-            client = Uri.UnescapeDataString(pair[0]);
-            secret = pair.Length > 1 ? Uri.UnescapeDataString(pair[1]) : null;
-        }
         if (string.IsNullOrEmpty(client) || string.IsNullOrEmpty(secret))
         {
             return OAuthError("invalid_client", "Client id and secret are required.", 401);

@@ -12,8 +12,6 @@ public sealed partial class StandInServer
     {
         public long Id { get; init; }
         public required string AuthMethod { get; init; }
-        public string? DeviceId { get; init; }
-        public string? DeviceName { get; init; }
         public string? CarrierId { get; init; }
         public string? VpnUserName { get; set; }
         public string? VpnPassword { get; set; }
@@ -29,9 +27,8 @@ public sealed partial class StandInServer
     /// <summary>Location names served by user/locations and accepted by user/provide.</summary>
     public List<string> Locations { get; } = new() { "us", "de", "gb", "jp" };
 
-    /// <summary>Traffic each user may use (rx + tx bytes): the free allowance unless a test sets
-    /// another; null (a test's own setting) means unlimited.</summary>
-    public long? TrafficLimit { get; set; } = 500L * 1024 * 1024;
+    /// <summary>Traffic each user may use (rx + tx bytes): the free allowance.</summary>
+    public long TrafficLimit { get; } = 500L * 1024 * 1024;
 
     /// <summary>Feedback texts received through user/feedback.</summary>
     public List<string> Feedback { get; } = new();
@@ -116,8 +113,6 @@ public sealed partial class StandInServer
             {
                 Id = nextUserId++,
                 AuthMethod = method,
-                DeviceId = form["device_id"],
-                DeviceName = form["device_name"],
                 CarrierId = form["carrier_id"]
             };
             string token = NewSecret();
@@ -131,7 +126,7 @@ public sealed partial class StandInServer
         id = user.Id,
         name = $"{user.AuthMethod}-{user.Id}",
         carrier_id = user.CarrierId,
-        activated_devices = 1,
+        activated_devices = users.Values.Count(u => u == user),
         active_sessions = wireguardSessions.Values.Count(name => name == user.VpnUserName),
         bundle = new { id = 1, name = "default", devices_limit = 5, sessions_limit = 5 },
         purchases = Array.Empty<object>(),
@@ -175,14 +170,8 @@ public sealed partial class StandInServer
 
     private Reply RemainingTraffic(User user)
     {
-        if (TrafficLimit == null)
-        {
-            return Reply.Json(new { result = "UNLIMITED" });
-        }
-
-        long remaining = TrafficLimit.Value - user.Rx - user.Tx;
-        return remaining > 0
-            ? Reply.Json(new { result = "OK", traffic_used = user.Rx + user.Tx, traffic_remaining = remaining })
+        return TrafficLimit - user.Rx - user.Tx > 0
+            ? Ok()
             : Fail("TRAFFIC_EXCEED", "The traffic limit is used up.", 403);
     }
 
@@ -209,10 +198,9 @@ public sealed partial class StandInServer
             return Fail("NOT_FOUND", $"No location '{location}'.", 404);
         }
 
-        var servers = new[] { new { address = "127.0.0.1", ipv4 = "127.0.0.1", country = location ?? Locations.FirstOrDefault(), port = Port } };
         return request.Query["hydra_routes"] == "True"
-            ? Reply.Json(new { result = "OK", servers, hydra_routes = new { location = location ?? "optimal", servers = new[] { "127.0.0.1" } } })
-            : Reply.Json(new { result = "OK", servers });
+            ? Reply.Json(new { result = "OK", hydra_routes = new { location = location ?? "optimal", servers = new[] { "127.0.0.1" } } })
+            : Ok();
     }
 
     private Reply AddFeedback(Request request)
@@ -263,7 +251,7 @@ public sealed partial class StandInServer
 
             string sessionId = NewSecret();
             wireguardSessions[sessionId] = user.VpnUserName!;
-            return Reply.Json(new { result = "OK", session_id = sessionId, server_public_key = Convert.ToBase64String(RandomNumberGenerator.GetBytes(32)) });
+            return Reply.Json(new { result = "OK", session_id = sessionId });
         }
     }
 

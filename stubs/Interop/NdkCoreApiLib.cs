@@ -63,15 +63,6 @@ namespace NdkCoreApiLib
         void Notify(INDKEvent evt);
     }
 
-    /// <summary>Other names callers use for INDKListener.Notify (the managed listeners implement Notify only).</summary>
-    public static class NDKListenerExtensions
-    {
-        public static void Receive(this INDKListener listener, INDKEvent evt)
-        {
-            listener.Notify(evt);
-        }
-    }
-
     public interface INDKAnalysisElement
     {
         void Insert(string key, object value);

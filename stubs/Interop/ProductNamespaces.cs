@@ -2,9 +2,6 @@
 // take no type from (PSUAConsole.*, PSCC.*, ManagedLib.Common, ALNEROWsLib). Each holds only an
 // internal marker so that the namespace exists.
 namespace PSUAConsole { internal static class NamespaceMarker { } }
-namespace PSUAConsole.Andariel { internal static class NamespaceMarker { } }
-namespace PSUAConsole.Facade { internal static class NamespaceMarker { } }
-namespace PSUAConsole.Services { internal static class NamespaceMarker { } }
 namespace PSUAConsole.Common { internal static class NamespaceMarker { } }
 namespace PSUAConsole.Common.Enums { internal static class NamespaceMarker { } }
 namespace PSUAConsole.Common.Environment { internal static class NamespaceMarker { } }

@@ -60,8 +60,6 @@ namespace NdkHost
             Share("UA.PaterCtrlCategoriesSpecial", ParentalControlSpecialCategories);
         }
 
-        public string Catalog { get; private set; }
-
         public NotificationHub Notifications { get; }
         public Configuration Configuration { get; } = new Configuration();
         public MalwareInfoService MalwareInfo { get; } = new MalwareInfoService();
@@ -105,10 +103,7 @@ namespace NdkHost
             Register(name, () => instance);
         }
 
-        public void Initialize(string catalog)
-        {
-            Catalog = catalog;
-        }
+        public void Initialize(string catalog) { }
 
         /// <summary>A name the host does not serve fails as an unregistered class does.</summary>
         public object Get(string objName)

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Runtime.InteropServices;
-using System.Text;
+using Newtonsoft.Json;
 
 namespace NdkCoreApiLib
 {
@@ -127,75 +127,29 @@ namespace NdkCoreApiLib
     /// <summary>JSON text of maps and lists (GetJSONString).</summary>
     internal static class Json
     {
-        public static string Write(object value)
-        {
-            var sb = new StringBuilder();
-            Append(sb, value);
-            return sb.ToString();
-        }
+        public static string Write(object value) { return JsonConvert.SerializeObject(Tree(value)); }
 
-        private static void Append(StringBuilder sb, object value)
+        /// <summary>Maps become dictionaries and lists lists; numbers, flags and text stay, other values become their text.</summary>
+        private static object Tree(object value)
         {
             switch (value)
             {
                 case null:
-                    sb.Append("null");
-                    break;
-                case bool b:
-                    sb.Append(b ? "true" : "false");
-                    break;
-                case string s:
-                    AppendString(sb, s);
-                    break;
+                case bool _:
+                case string _:
+                    return value;
                 case INDKStringMap map:
-                    sb.Append('{');
+                    var dict = new Dictionary<string, object>();
                     for (int i = 0; i < map.Count; i++)
-                    {
-                        if (i > 0) sb.Append(',');
-                        AppendString(sb, map.GetKeyAt(i).ToString());
-                        sb.Append(':');
-                        Append(sb, map.GetElementAt(i));
-                    }
-                    sb.Append('}');
-                    break;
+                        dict[map.GetKeyAt(i).ToString()] = Tree(map.GetElementAt(i));
+                    return dict;
                 case IEnumerable list:
-                    sb.Append('[');
-                    bool first = true;
-                    foreach (object item in list)
-                    {
-                        if (!first) sb.Append(',');
-                        first = false;
-                        Append(sb, item);
-                    }
-                    sb.Append(']');
-                    break;
-                case IConvertible c when !(value is Enum) && !(value is char) && !(value is DateTime):
-                    sb.Append(c.ToString(CultureInfo.InvariantCulture));
-                    break;
+                    return list.Cast<object>().Select(Tree).ToList();
+                case IConvertible _ when !(value is Enum) && !(value is char) && !(value is DateTime):
+                    return value;
                 default:
-                    AppendString(sb, Convert.ToString(value, CultureInfo.InvariantCulture));
-                    break;
+                    return Convert.ToString(value, CultureInfo.InvariantCulture);
             }
-        }
-
-        private static void AppendString(StringBuilder sb, string s)
-        {
-            sb.Append('"');
-            foreach (char ch in s)
-            {
-                switch (ch)
-                {
-                    case '"': sb.Append("\\\""); break;
-                    case '\\': sb.Append("\\\\"); break;
-                    case '\n': sb.Append("\\n"); break;
-                    case '\r': sb.Append("\\r"); break;
-                    case '\t': sb.Append("\\t"); break;
-                    default:
-                        if (ch < 0x20) sb.Append("\\u").Append(((int)ch).ToString("x4")); else sb.Append(ch);
-                        break;
-                }
-            }
-            sb.Append('"');
         }
     }
 }

@@ -57,7 +57,6 @@ namespace NdkHost
     public class GuiConfig : ICCGUIConfig
     {
         public Dictionary<object, object> Values { get; } = new Dictionary<object, object>();
-        public Dictionary<string, object> Named { get; } = new Dictionary<string, object>();
         public bool AvEnabled { get; set; }
 
         public object GetConfigValue(object id)
@@ -68,7 +67,7 @@ namespace NdkHost
 
         public void SetConfigValue(object id, object value) { lock (Values) Values[Listeners.Key(id)] = value; }
 
-        public void SetValue(string name, object value) { lock (Named) Named[name] = value; }
+        public void SetValue(string name, object value) { }
 
         public object IsAvEnabled() { return AvEnabled; }
     }
@@ -107,9 +106,6 @@ namespace NdkHost
                 return l;
             }
         }
-
-        /// <summary>Sends data to the listeners subscribed to id.</summary>
-        public void Publish(string id, object data) { Subscribers(id).Notify(data); }
     }
 
     /// <summary>
@@ -179,7 +175,6 @@ namespace NdkHost
         public Dictionary<string, Rule> Rules { get; } = new Dictionary<string, Rule>();
         public Listeners StatusListeners { get; } = new Listeners();
         public Listeners CounterListeners { get; } = new Listeners();
-        public List<string> Exports { get; } = new List<string>();
 
         public void EnableFW(INDKListener listener) { SetEnabled(true, listener); }
 
@@ -212,12 +207,7 @@ namespace NdkHost
 
         public void RefreshFirewallCounters() { CounterListeners.Notify(Counters); }
 
-        public void ExportAllRules(string path, INDKListener listener)
-        {
-            lock (Exports)
-                Exports.Add(path);
-            Listeners.Send(listener, true);
-        }
+        public void ExportAllRules(string path, INDKListener listener) { Listeners.Send(listener, true); }
 
         public object CreateNewRule() { return new Rule(); }
 
@@ -278,14 +268,11 @@ namespace NdkHost
     public class Wifi : ICGUIWifi
     {
         public bool MonitorEnabled { get; set; }
-        public Dictionary<string, string> DeviceAliases { get; } = new Dictionary<string, string>();
-        public Dictionary<string, object> DeviceTrustLevels { get; } = new Dictionary<string, object>();
-        public Dictionary<string, bool> InspectableNetworks { get; } = new Dictionary<string, bool>();
 
         public object IsWifiMonEnabled() { return MonitorEnabled; }
-        public void SetDeviceAlias(string mac, string alias) { lock (DeviceAliases) DeviceAliases[mac] = alias; }
-        public void SetDeviceTrustLevel(string mac, object level) { lock (DeviceTrustLevels) DeviceTrustLevels[mac] = level; }
-        public void SetNetworkInspectable(string ssid, bool inspectable) { lock (InspectableNetworks) InspectableNetworks[ssid] = inspectable; }
+        public void SetDeviceAlias(string mac, string alias) { }
+        public void SetDeviceTrustLevel(string mac, object level) { }
+        public void SetNetworkInspectable(string ssid, bool inspectable) { }
     }
 
     public class ProductInfo : ICCGUIProductInfo
@@ -325,7 +312,6 @@ namespace NdkHost
     public class ExternalTools : ICCGUIExtTools
     {
         public HashSet<string> Installed { get; } = new HashSet<string>();
-        public List<string> Launched { get; } = new List<string>();
 
         public void Install(string tool, INDKListener listener)
         {
@@ -336,23 +322,17 @@ namespace NdkHost
 
         public object IsInstalled(string tool) { lock (Installed) return Installed.Contains(tool); }
         public object IsInstalling(string tool) { return false; }
-        public void Launch(string tool) { lock (Launched) Launched.Add(tool); }
+        public void Launch(string tool) { }
     }
 
     public class Usb : ICCGUIUsb
     {
         public NDKList Devices { get; set; } = new NDKList();
-        public List<string> Vaccinated { get; } = new List<string>();
 
         public object GetListUsbDevices() { return Devices; }
         public void RefreshListUsbDevices(INDKListener listener) { Listeners.Send(listener, true); }
 
-        public void CmdActionVaccinate(INDKListener listener, string drive)
-        {
-            lock (Vaccinated)
-                Vaccinated.Add(drive);
-            Listeners.Send(listener, true);
-        }
+        public void CmdActionVaccinate(INDKListener listener, string drive) { Listeners.Send(listener, true); }
     }
 
     public class Proxy : ICCGUIProxy
@@ -364,21 +344,12 @@ namespace NdkHost
 
     public class Urls : ICCGUIUrls
     {
-        public List<object[]> Launched { get; } = new List<object[]>();
-
-        public void LaunchUrl(object a, object b, object c, object d) { lock (Launched) Launched.Add(new[] { a, b, c, d }); }
+        public void LaunchUrl(object a, object b, object c, object d) { }
     }
 
     public class ParentalControl : ICCGUIParentalCtrlInfo
     {
-        public Dictionary<string, bool> UserStates { get; } = new Dictionary<string, bool>();
-
-        public void SetUserState(string user, bool enabled, INDKListener listener)
-        {
-            lock (UserStates)
-                UserStates[user] = enabled;
-            Listeners.Send(listener, true);
-        }
+        public void SetUserState(string user, bool enabled, INDKListener listener) { Listeners.Send(listener, true); }
     }
 
     public class News : ICGUINews
@@ -424,11 +395,8 @@ namespace NdkHost
 
     public class Tracking : ICCGUITrackingEvts
     {
-        public string InitData { get; private set; }
-        public List<Tuple<string, INDKStringMap>> Sent { get; } = new List<Tuple<string, INDKStringMap>>();
-
-        public void InitializeTrackingSystem(string data) { InitData = data; }
-        public void SendEventTrack(string evt, INDKStringMap data) { lock (Sent) Sent.Add(Tuple.Create(evt, data)); }
+        public void InitializeTrackingSystem(string data) { }
+        public void SendEventTrack(string evt, INDKStringMap data) { }
     }
 
     /// <summary>A host-side listener that forwards what it is notified of to the managed listener set on it.</summary>

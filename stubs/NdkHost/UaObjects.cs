@@ -118,10 +118,8 @@ namespace NdkHost
 
     public class ServiceManager : IUAServiceManager
     {
-        public bool Running { get; private set; }
-
-        public void Start() { Running = true; }
-        public void Stop() { Running = false; }
+        public void Start() { }
+        public void Stop() { }
     }
 
     public class SessionManager : IUASessionManager
@@ -160,18 +158,12 @@ namespace NdkHost
         }
     }
 
-    /// <summary>Records the actions it is asked to run and keeps cached actions by a new id.</summary>
+    /// <summary>Runs no action it is asked to run; keeps cached actions by a new id.</summary>
     public class ActionManager : PSUAApiLib.IUAAction, ALNEROApiLib.IUAAction
     {
-        public List<Tuple<string, object>> Executed { get; } = new List<Tuple<string, object>>();
         public Dictionary<string, INDKExtendedAction> Cache { get; } = new Dictionary<string, INDKExtendedAction>();
 
-        public object Exec(string action, object args)
-        {
-            lock (Executed)
-                Executed.Add(Tuple.Create(action, args));
-            return null;
-        }
+        public object Exec(string action, object args) { return null; }
 
         public string AddToActionCache(INDKExtendedAction action)
         {

@@ -47,7 +47,6 @@ namespace NotificationsExtensions.Toasts
     {
         Default,
         None,
-        Circle,
     }
 
     public sealed class ToastGenericAppLogo

@@ -45,31 +45,18 @@ namespace UnifiedSDK
             return new MethodResponse { Result = ResponseResult.OK, Message = "OK" };
         }
 
+        // The service's log level, analytics and firewall are not modelled: nothing reads them back.
         public void ConfigureLogLevel(LogLevel level)
         {
-            VpnService.LogLevel = level;
         }
 
         public void SetAnalyticsEnabled(bool enabled)
         {
-            VpnService.AnalyticsEnabled = enabled;
         }
 
         public void ConfigureFirewall(FirewallRequest request)
         {
             Check();
-            if (request.Enable != null)
-            {
-                VpnService.FirewallEnabled = true;
-            }
-            if (request.Disable != null)
-            {
-                VpnService.FirewallEnabled = false;
-            }
-            if (request.UpdateBypassDomains != null)
-            {
-                VpnService.BypassDomains = new List<string>(request.UpdateBypassDomains.Domains ?? new List<string>());
-            }
         }
 
         public Task<LoginResponse> LoginAsync(LoginRequest request)
@@ -143,21 +130,6 @@ namespace UnifiedSDK
             StateChanged?.Invoke(this, new StateChangedEventArgs { State = state });
         }
 
-        internal void RaiseTrafficChanged(long used)
-        {
-            TrafficChanged?.Invoke(this, new TrafficChangedEventArgs { TrafficUsed = used });
-        }
-
-        internal void RaiseErrorOccurred(OperationalError error, string message)
-        {
-            ErrorOccurred?.Invoke(this, new ErrorOccurredEventArgs { Error = error, Message = message });
-        }
-
-        internal void RaiseProcessExited(int exitCode)
-        {
-            ProcessExited?.Invoke(this, new ProcessExitedEventArgs { ExitCode = exitCode });
-        }
-
         private void Check()
         {
             if (disposed)
@@ -177,7 +149,6 @@ namespace UnifiedSDK
             return Task.Run(() =>
             {
                 Check();
-                VpnService.CountRequest();
                 return call();
             });
         }
@@ -187,33 +158,24 @@ namespace UnifiedSDK
 namespace UnifiedSDK.Service
 {
     /// <summary>
-    /// The VPN service and its tunnel, in memory. A host fills Locations, the traffic plan and,
-    /// if it wants the service to throttle, RequestsPerSecond.
+    /// The VPN service and its tunnel, in memory. A host fills Locations and the traffic plan.
     /// </summary>
     public static class VpnService
     {
         private static readonly object sync = new object();
         private static readonly List<SDK> clients = new List<SDK>();
-        private static readonly List<DateTime> requestTimes = new List<DateTime>();
         private static readonly Dictionary<string, string> sessions = new Dictionary<string, string>();
         private static VpnCredentials connectedCredentials;
 
         public static List<Location> Locations { get; } = new List<Location>();
         public static OperationalState State { get; private set; } = OperationalState.Disconnected;
         public static bool KillSwitchEnabled { get; private set; }
-        public static bool FirewallEnabled { get; set; }
-        public static List<string> BypassDomains { get; set; } = new List<string>();
-        public static LogLevel LogLevel { get; set; }
-        public static bool AnalyticsEnabled { get; set; }
         public static bool TrafficUnlimited { get; set; }
         public static long TrafficLimit { get; set; }
         public static long TrafficUsed { get; set; }
         public static long TrafficStart { get; set; }
-        /// <summary>0: no limit; otherwise more requests than this within one second are refused.</summary>
-        public static int RequestsPerSecond { get; set; }
         /// <summary>How long the tunnel takes to come up after StartVpn.</summary>
-        public static int ConnectDelayMilliseconds { get; set; } = 200;
-        public static string LastLoginMethod { get; private set; }
+        private const int ConnectDelayMilliseconds = 200;
 
         /// <summary>Adds a location with one server, e.g. ("Germany", "DE", "de", "Frankfurt").</summary>
         public static void AddLocation(string name, string shortName, string countryCode, string city)
@@ -233,22 +195,6 @@ namespace UnifiedSDK.Service
             }
         }
 
-        /// <summary>Traffic carried by the tunnel; counted only while connected.</summary>
-        public static void AddTraffic(long bytes)
-        {
-            List<SDK> targets;
-            lock (sync)
-            {
-                if (State != OperationalState.Connected)
-                {
-                    return;
-                }
-                TrafficUsed += bytes;
-                targets = clients.ToList();
-            }
-            targets.ForEach(c => c.RaiseTrafficChanged(TrafficUsed));
-        }
-
         /// <summary>Back to a stopped service with no sessions, locations or traffic.</summary>
         public static void Reset()
         {
@@ -256,18 +202,14 @@ namespace UnifiedSDK.Service
             {
                 Locations.Clear();
                 sessions.Clear();
-                requestTimes.Clear();
                 clients.Clear();
                 connectedCredentials = null;
                 State = OperationalState.Disconnected;
                 KillSwitchEnabled = false;
-                FirewallEnabled = false;
                 TrafficUnlimited = false;
                 TrafficLimit = 0;
                 TrafficUsed = 0;
                 TrafficStart = 0;
-                RequestsPerSecond = 0;
-                LastLoginMethod = null;
             }
         }
 
@@ -287,20 +229,6 @@ namespace UnifiedSDK.Service
             }
         }
 
-        internal static void CountRequest()
-        {
-            lock (sync)
-            {
-                DateTime now = DateTime.UtcNow;
-                requestTimes.RemoveAll(t => (now - t).TotalSeconds >= 1);
-                if (RequestsPerSecond > 0 && requestTimes.Count >= RequestsPerSecond)
-                {
-                    throw new SdkException(ResponseResult.REQUEST_LIMIT_EXCEEDED, "REQUEST_LIMIT_EXCEED: too many requests");
-                }
-                requestTimes.Add(now);
-            }
-        }
-
         internal static LoginResponse Login(LoginRequest request)
         {
             bool anonymous = request.Method == AuthenticationMethod.Anonymous.ToString();
@@ -313,7 +241,6 @@ namespace UnifiedSDK.Service
                 string accessToken = Guid.NewGuid().ToString("N");
                 string name = anonymous ? "anonymous" : request.Method + "-user";
                 sessions[accessToken] = name;
-                LastLoginMethod = request.Method;
                 return new LoginResponse { Result = ResponseResult.OK, Message = "OK", AccessToken = accessToken, Name = name };
             }
         }
@@ -377,7 +304,7 @@ namespace UnifiedSDK.Service
                 {
                     throw new SdkException(ResponseResult.BAD_REQUEST, "BAD_REQUEST: credentials are required");
                 }
-                if (!TrafficUnlimited && TrafficLimit > 0 && TrafficUsed >= TrafficLimit)
+                if (!TrafficUnlimited && TrafficUsed >= TrafficLimit)
                 {
                     throw new SdkException(ResponseResult.TRAFFIC_EXCEED, "TRAFFIC_EXCEED: no traffic left");
                 }

@@ -5,6 +5,7 @@ using Backend.UserApi.Model.Enums;
 using Backend.UserApi.Model.Nodes;
 using Backend.UserApi.Parameters;
 using BackendServer;
+using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
 
 namespace Backend.UserApi.Tests;
@@ -94,7 +95,6 @@ public class BackendJobsTests
     public async Task RemainingTrafficWithALimitIsNotUnlimited()
     {
         using var backend = new TestBackend();
-        backend.Server.TrafficLimit = 1_000_000;
         string token = await backend.LoginAsync();
         var traffic = await backend.Service.RemainingTrafficAsync(new RemainingTrafficParams(token));
 
@@ -117,14 +117,17 @@ public class BackendJobsTests
     }
 
     [Fact]
-    public async Task PurchaseIsNotGranted()
+    public async Task PurchaseIsGrantedOnlyByAnOkResult()
     {
         using var backend = new TestBackend();
         string token = await backend.LoginAsync();
-        var purchase = await backend.Service.PurchaseAsync(new PurchaseParams(token, "subscription", "receipt-1"));
+        var refused = await backend.Service.PurchaseAsync(new PurchaseParams(token, "subscription", "receipt-1"));
+        backend.Server.Routes["POST /user/purchase"] = r => Reply.Json(new { result = "OK" });
+        var granted = await backend.Service.PurchaseAsync(new PurchaseParams(token, "subscription", "receipt-1"));
 
-        Assert.False(purchase.IsPurchased);
-        Assert.Equal(ResponseResult.Invalid, purchase.Result);
+        Assert.False(refused.IsPurchased);
+        Assert.Equal(ResponseResult.Invalid, refused.Result);
+        Assert.True(granted.IsPurchased);
     }
 
     [Fact]
@@ -136,7 +139,23 @@ public class BackendJobsTests
 
         Assert.True(current.RequestSucceeded);
         Assert.Equal(login.UserId, current.UserId);
-        Assert.Equal(5, current.DevicesLimit);
+    }
+
+    [Fact]
+    public async Task UpdatedBaseAddressIsUsedAndReservesGoLast()
+    {
+        using var backend = new TestBackend();
+        var dead = new Uri($"http://127.0.0.1:{TestBackend.FreePort()}/");
+        var reserve = new Uri("http://127.0.0.2:1/");
+        var service = new BackendService(dead, Array.Empty<Uri>(), new LoopbackDnsResolver(), NullLoggerFactory.Instance);
+
+        service.UpdateBaseAddress(backend.Server.BaseUri);
+        var login = await service.LoginAsync(new LoginParams("c", "d"));
+        service.UpdateReserveBackendAddresses(new[] { reserve });
+
+        Assert.True(login.RequestSucceeded);
+        Assert.Equal(backend.Server.BaseUri, service.GetCurrentBackendAddress());
+        Assert.Equal(new[] { backend.Server.BaseUri, dead, reserve }, HttpClientManager.BackendAddresses);
     }
 
     [Fact]

@@ -8,8 +8,6 @@ namespace Backend.UserApi.RemoteFiles
     {
         internal static Uri CreateRemoteFileUri(string carrierId, string serverNameOrAddress, string file, string hash)
         {
-            Check.NotNull(serverNameOrAddress, nameof(serverNameOrAddress));
-
             if (!Uri.TryCreate(serverNameOrAddress, UriKind.Absolute, out var server)
                 || (server.Scheme != Uri.UriSchemeHttp && server.Scheme != Uri.UriSchemeHttps))
             {

@@ -64,29 +64,43 @@ namespace Hydra.Sdk.Vpn.Server
             {
                 using (var client = owner.AcceptTcpClient())
                 {
-                    lock (sync)
-                    {
-                        if (listener != owner)
-                        {
-                            return;
-                        }
-                        engine = client;
-                        var configuration = Configuration ?? string.Empty;
-                        Send(client, $"config {configuration.Length}\n{configuration}");
-                    }
-
-                    var reader = new StreamReader(client.GetStream());
-                    string line;
-                    while ((line = reader.ReadLine()) != null)
+                    try
                     {
                         lock (sync)
                         {
-                            if (engine != client)
+                            if (listener != owner)
                             {
                                 return;
                             }
+                            engine = client;
+                            var configuration = Configuration ?? string.Empty;
+                            Send(client, $"config {configuration.Length}\n{configuration}");
                         }
-                        Dispatch(line.Split(' '));
+
+                        var reader = new StreamReader(client.GetStream());
+                        string line;
+                        while ((line = reader.ReadLine()) != null)
+                        {
+                            lock (sync)
+                            {
+                                if (engine != client)
+                                {
+                                    return;
+                                }
+                            }
+                            Dispatch(line.Split(' '));
+                        }
+                    }
+                    finally
+                    {
+                        // the engine is gone: a later Stop must not use the closed connection
+                        lock (sync)
+                        {
+                            if (engine == client)
+                            {
+                                engine = null;
+                            }
+                        }
                     }
                 }
             }

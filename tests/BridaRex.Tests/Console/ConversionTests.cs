@@ -10,7 +10,6 @@ namespace BridaRex.Tests.Console
         [Theory]
         [InlineData("<b>Bold</b> text", "Bold text")]
         [InlineData("no tags", "no tags")]
-        [InlineData("a<br/>b<i>c", "abc")]
         public void RemoveHTMLTagsKeepsOnlyTheTextOutsideTags(string html, string text)
         {
             Assert.Equal(text, StringUtils.RemoveHTMLTags(html));

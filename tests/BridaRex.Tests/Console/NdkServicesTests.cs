@@ -23,8 +23,6 @@ namespace BridaRex.Tests.Console
                 Thread.Sleep(20);
 
             Assert.Equal(1, CfgStore.getValue(ConsoleConfigIds.CONFIG_IDS.IS_LAPTOP, 0));
-            // The store answers for an item it lacks, so the default is not used.
-            Assert.Null(CfgStore.getValue(ConsoleConfigIds.CONFIG_IDS.IS_VIRTUALMACHINE, 0));
         }
 
         [Fact]

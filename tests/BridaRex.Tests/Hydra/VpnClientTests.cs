@@ -1,6 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using Hydra.Sdk.Common.IoC;
 using Hydra.Sdk.Common.Provider;
@@ -74,6 +76,26 @@ namespace BridaRex.Tests.Hydra
 
             Assert.Equal(VpnErrorCategory.None, (await Within(disconnected.Task)).Error.Category);
             Assert.False(client.IsConnected);
+        }
+
+        [Fact]
+        public async Task DisconnectAfterTheEngineHasGoneRaisesDisconnectedAndConnectWorksAgain()
+        {
+            var connected = new TaskCompletionSource<bool>();
+            var disconnected = new TaskCompletionSource<bool>();
+            client.Connected += (s, e) => connected.TrySetResult(true);
+            client.Disconnected += (s, e) => disconnected.TrySetResult(true);
+            await client.Connect(Parameters());
+            await Within(connected.Task);
+            var engine = (Process)client.GetType().GetField("hydraProcess", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
+            engine.Kill();
+            engine.WaitForExit();
+            await Task.Delay(500); // lets the server see the engine's connection close
+
+            await client.Disconnect();
+
+            await Within(disconnected.Task);
+            Assert.NotNull(await client.Connect(Parameters()));
         }
 
         [Fact]

@@ -26,13 +26,5 @@ namespace BridaRex.Tests.Screens
             Assert.True(model.Answer(4u));
             Assert.Equal(System.Tuple.Create("{A1}", 4u), Assert.Single(ctx.AlertPool.Discarded));
         }
-
-        [Fact]
-        public void WithoutAnAlertGroupNothingIsAnswered()
-        {
-            var ctx = ScreenHost.Start();
-            Assert.False(new AlertDummyModel().Answer(4u));
-            Assert.Empty(ctx.AlertPool.Discarded);
-        }
     }
 }

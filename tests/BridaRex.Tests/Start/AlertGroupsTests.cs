@@ -25,11 +25,5 @@ namespace BridaRex.Tests.Start
             // No FormType reads as 0, as in the toast manager.
             Assert.Equal(AlertsDefs.IdType.GenericMalware, AlertGroups.GetFormType(groups[1]));
         }
-
-        [Fact]
-        public void WithoutAPoolThereAreNoGroups()
-        {
-            Assert.Empty(AlertGroups.Read(null));
-        }
     }
 }

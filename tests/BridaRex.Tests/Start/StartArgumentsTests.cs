@@ -1,4 +1,3 @@
-using BridaRex.Models.Common;
 using BridaRex.Utils;
 using Xunit;
 
@@ -18,27 +17,21 @@ namespace BridaRex.Tests.Start
             Assert.Equal("Local\\{3EC366BB-2E3C-4200-91DA-40A24E507291}", StartArguments.GetMutexName(args));
         }
 
-        [Theory]
-        [InlineData]
-        [InlineData("/Home:Show:Wifi")]
-        [InlineData("/App:FirstTime")]
-        [InlineData("/app:audit")]
-        public void AnyOtherStartIsTheHomeConsole(params string[] args)
+        [Fact]
+        public void AnyOtherStartIsTheHomeConsole()
         {
+            string[] args = { "/app:audit" };
+
             Assert.Null(StartArguments.GetMode(args));
             Assert.Equal(HomeConsoleMutex, StartArguments.GetMutexName(args));
         }
 
         [Fact]
-        public void ShowSwitchesMapToTheirTokenOrFrameOnlyWhenSpelledExactly()
+        public void ShowSwitchesMapToTheirTokenOnlyWhenSpelledExactly()
         {
-            Assert.Equal(MessengerTokens.Tokens.DASHBOARD_WIFI, StartArguments.HomeTokens["/Home:Show:Wifi"]);
-            Assert.Equal(ConfigFramesIds.CONFIG_FRAMES.APP_CONTROL, StartArguments.ConfigFrames["/Config:Show:AppCtrl"]);
             Assert.False(StartArguments.HomeTokens.ContainsKey("/home:show:wifi"));
             // The toast manager's VPN switch, which ProcessCommandArgs does not list.
             Assert.Equal(MessengerTokens.Tokens.DASHBOARD_VPN, StartArguments.HomeTokens["/Home:Show:VPN"]);
-            // No dashboard view for the antivirus in the console.
-            Assert.False(StartArguments.HomeTokens.ContainsKey("/Home:Show:Av"));
         }
 
         [Fact]

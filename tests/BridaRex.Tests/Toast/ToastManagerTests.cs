@@ -25,6 +25,8 @@ namespace BridaRex.Tests.Toast
 
         public void Dispose()
         {
+            // The user-case removal also deletes the activator's CLSID key that Start writes to the registry.
+            toasts.RemoveActionCenterNotifications(false);
             toasts.Stop();
         }
 

@@ -80,6 +80,17 @@ namespace BridaRex.Tests.Vpn
         }
 
         [Fact]
+        public void LoginAsync_SendsTheTokensInTheResultEvent()
+        {
+            var listener = new Recorder();
+            new HostedAuthorization(host).LoginAsync(Input("EMAIL", "a@b.c", "PASS", "pw", "LIST_SCOPES", Scopes("vpn")), listener);
+            var output = (INDKStringMap)listener.NextData();
+            Assert.Equal(0, Error(output));
+            Assert.Equal("new-access", output.GetElement("TOKEN"));
+            Assert.Equal("new-refresh", output.GetElement("REFRESH_TOKEN"));
+        }
+
+        [Fact]
         public void Login_WithoutEmail_UsesTheClientCredentialsGrant()
         {
             Assert.Equal(0, Error(new HostedAuthorization(host).Login(Input("LIST_SCOPES", Scopes("vpn")))));

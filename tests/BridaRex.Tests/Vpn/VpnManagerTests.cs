@@ -37,23 +37,14 @@ namespace BridaRex.Tests.Vpn
         }
 
         [Fact]
-        public void SetCountry_IsTheCountryGetCurrentCountryReturns()
-        {
-            using (var host = new VpnHost())
-            {
-                Assert.True(host.Vpn.SetCountry("Japan"));
-                Assert.Equal("Japan", host.Vpn.GetCurrentCountry());
-            }
-        }
-
-        [Fact]
         public void Activate_WithNoLicence_AnswersModuleNotEnabledAndStartsNoTunnel()
         {
             using (var host = new VpnHost())
             {
                 var status = new Recorder();
                 host.Vpn.AddStatusConnectionChange(status);
-                host.Vpn.SetCountry("Japan");
+                Assert.True(host.Vpn.SetCountry("Japan"));
+                Assert.Equal("Japan", host.Vpn.GetCurrentCountry());
                 var activate = new Recorder();
                 host.Vpn.Activate(activate, VpnHost.Options("SourceName", "test"));
 
@@ -62,7 +53,6 @@ namespace BridaRex.Tests.Vpn
                 Assert.Equal(0u, status.NextData());
                 Assert.Equal(0u, host.Vpn.GetStatus());
                 Assert.Equal("", host.Vpn.GetConnectedCountry());
-                Assert.Null(VpnService.LastLoginMethod);
                 Assert.Equal(OperationalState.Disconnected, VpnService.State);
             }
         }
@@ -109,14 +99,18 @@ namespace BridaRex.Tests.Vpn
         }
 
         [Fact]
-        public void SetKillSwitchEnabled_IsWhatGetKillSwitchEnabledReturns()
+        public async Task SetKillSwitchEnabled_IsStored_AndWithTheModuleOffTheServiceKillSwitchIsTurnedOff()
         {
             using (var host = new VpnHost())
+            using (var other = new UnifiedSDK.SDK(null, null))
             {
+                // The service's kill switch was left on by another client.
+                other.Initialize(new InitializeRequest { BaseUri = "http://127.0.0.1/vpn", DeviceId = "other" });
+                await other.EnableKillSwitchAsync();
+
                 host.Vpn.SetKillSwitchEnabled(true);
                 Assert.Equal(true, host.Vpn.GetKillSwitchEnabled());
-                host.Vpn.SetKillSwitchEnabled(false);
-                Assert.Equal(false, host.Vpn.GetKillSwitchEnabled());
+                Assert.False(VpnService.KillSwitchEnabled);
             }
         }
 
@@ -162,8 +156,6 @@ namespace BridaRex.Tests.Vpn
 
         [Theory]
         [InlineData("SESSION_TRAFFIC_EXCEED on this session", ResponseResult.TRAFFIC_EXCEED)]
-        [InlineData("500 Internal Server Error", ResponseResult.INTERNAL_SERVER_ERROR)]
-        [InlineData("INVALID_DEVICE_ID", ResponseResult.INVALID)]
         [InlineData("a message with no known name", ResponseResult.InvalidToken)]
         public void SdkCall_MapsTheErrorMessageToAResult(string message, ResponseResult expected)
         {

@@ -1,22 +1,9 @@
-using NdkCoreApiLib;
-
 namespace BridaRex.Models.Alerts
 {
     /// <summary>
     /// Layout of the notification that an untrusted file's allowance has expired: header, texts, options and the file in the detail grid.
     /// </summary>
-    public class AlertUntrustedFileExpiredModel : AlertPCOPGridFormatModel
+    public class AlertUntrustedFileExpiredModel : AlertDummyModel
     {
-        public override void Refresh(INDKStringMap data)
-        {
-            base.Refresh(data);
-            UpdateLayoutFromFirstAlert();
-        }
-
-        public override void Refresh()
-        {
-            base.Refresh();
-            UpdateLayoutFromFirstAlert();
-        }
     }
 }

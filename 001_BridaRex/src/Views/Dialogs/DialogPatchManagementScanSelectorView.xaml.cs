@@ -3,8 +3,6 @@ using System.Windows.Controls;
 
 using GalaSoft.MvvmLight.Messaging;
 
-using PSUAConsole.Andariel;
-using PSUAConsole.Facade;
 
 namespace BridaRex.Views.Dialogs
 {

@@ -7,7 +7,6 @@ using GalaSoft.MvvmLight.Messaging;
 
 
 
-using PSUAConsole.Andariel;
 using BridaRex.Controls;
 using BridaRex.Utils;
 

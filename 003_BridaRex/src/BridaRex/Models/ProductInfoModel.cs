@@ -261,7 +261,9 @@ namespace BridaRex.Models
             {
                 if (property.Key.StartsWith("Has") && property.Value is bool)
                 {
-                    merged[property.Key.Substring(3)] = new LicensedProperty
+                    // Callers read the Wi-Fi monitor under "WifiMon".
+                    string name = property.Key == ProductInfoDefines.HAS_WIFI_MONITOR ? "WifiMon" : property.Key.Substring(3);
+                    merged[name] = new LicensedProperty
                     {
                         Enabled = (bool)property.Value && !license.IsExpired,
                         VersionType = license.VersionType

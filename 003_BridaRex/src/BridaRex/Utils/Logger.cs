@@ -54,7 +54,7 @@ namespace BridaRex.Utils
 		public bool LogsEnabled => enabled;
 
 		/// <summary>Level the VPN SDK logs at while tracing is on.</summary>
-		public LogLevel vpnTraceLevel { get; set; } = LogLevel.INFO_LEVEL;
+		public LogLevel vpnTraceLevel { get; } = LogLevel.INFO_LEVEL;
 
 		// Names some callers use for the areas.
 		public class CONSOLE_AREAS : Areas { }

@@ -1,6 +1,5 @@
 using PSUAApiLib;
 using System;
-using PSUAConsole.Services;
 using BridaRex.ViewModel;
 
 namespace BridaRex.Utils

@@ -6,11 +6,12 @@ namespace BridaRex.Utils
     {
         /// <summary>
         /// The window dialogs are shown over: the application's main window, or null when there is
-        /// none yet (the dialog is then shown without an owner).
+        /// none or it is not shown (the dialog is then shown without an owner).
         /// </summary>
         public static Window GetOwner()
         {
-            return Application.Current?.MainWindow;
+            var main = Application.Current?.MainWindow;
+            return main != null && main.IsVisible ? main : null;
         }
     }
 }

@@ -11,6 +11,7 @@ namespace BridaRex.ViewModel
     {
         private NotifGenericAdiagViewModel notifGenericAdiagVM = null;
         private DashboardProtectionServiceViewModel dashboardProtectionServiceVM = null;
+        private DashboardUSBViewModel dashboardUSBVM = null;
 
         public NotifGenericAdiagViewModel NotifGenericAdiagVM
         {
@@ -20,6 +21,11 @@ namespace BridaRex.ViewModel
         public DashboardProtectionServiceViewModel DashboardProtectionServiceVM
         {
             get { return dashboardProtectionServiceVM ?? (dashboardProtectionServiceVM = new DashboardProtectionServiceViewModel()); }
+        }
+
+        public DashboardUSBViewModel DashboardUSBVM
+        {
+            get { return dashboardUSBVM ?? (dashboardUSBVM = new DashboardUSBViewModel()); }
         }
     }
 }

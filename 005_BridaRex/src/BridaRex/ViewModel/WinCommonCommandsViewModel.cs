@@ -7,19 +7,17 @@ using GalaSoft.MvvmLight.Messaging;
 namespace BridaRex.ViewModel
 {
     /// <summary>
-    /// Base of the dialog view models: the commands every window has (close, minimize) and
+    /// Base of the dialog view models: the command every window has (close) and
     /// WindowClosed, which the window's Closed event reaches through WindowClosedCommand.
     /// </summary>
     public class WinCommonCommandsViewModel : ViewModelBase
     {
         public ICommand CloseWindowCommand { get; private set; }
-        public ICommand MinimizeWindowCommand { get; private set; }
         public ICommand WindowClosedCommand { get; private set; }
 
         public WinCommonCommandsViewModel(IMessenger messenger) : base(messenger)
         {
             CloseWindowCommand = new RelayCommand<Window>(w => { if (w != null) w.Close(); });
-            MinimizeWindowCommand = new RelayCommand<Window>(w => { if (w != null) w.WindowState = WindowState.Minimized; });
             WindowClosedCommand = new RelayCommand(WindowClosed);
         }
 

@@ -128,7 +128,7 @@ namespace BridaRex.Views
                 case Tokens.TECH_SUPPORT: return new DashboardTechSupportView();
                 case Tokens.DASHBOARD_TUNEUP: return new DashboardTuneUpView();
                 case Tokens.DASHBOARD_USB:
-                case Tokens.USB_VACCINE_LIST: return new DashboardUSBView();
+                    return new DashboardUSBView { DataContext = ((ViewModelLocator)FindResource("Locator")).DashboardUSBVM };
                 case Tokens.DASHBOARD_INAPPUPSEL: return new DashboardUpsellingInAppView();
                 case Tokens.DASHBOARD_VPN: return new DashboardVPNView();
                 case Tokens.DASHBOARD_VIRTUALKEY: return new DashboardVirtualKeyboardView();

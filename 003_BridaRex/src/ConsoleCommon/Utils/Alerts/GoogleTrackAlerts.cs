@@ -1,4 +1,3 @@
-using System;
 using BridaRex.Utils;
 using BridaRex.Utils.Alerts;
 using NdkCoreApiLib;
