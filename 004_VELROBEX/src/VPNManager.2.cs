@@ -653,9 +653,13 @@ namespace VELROBEX
                 }
                 else
                 {
-                    // The action is queued on the dispatcher and waited for at most 3 seconds;
-                    // cancelling the current token drops it if it has not run yet. A failure goes to the catch below and is only logged.
-                    ppalDispatcher.InvokeAsync(action, DispatcherPriority.Normal, this.GetSafeToken()).Task.Wait(TimeSpan.FromSeconds(3));
+                    // The call waits at most 3 seconds and can be cancelled by the current token;
+                    // an action still waiting then is dropped. A failure goes to the catch below and is only logged.
+                    DispatcherOperation operation = ppalDispatcher.InvokeAsync(action, DispatcherPriority.Normal, this.GetSafeToken());
+                    if (operation.Wait(TimeSpan.FromSeconds(3)) != DispatcherOperationStatus.Completed)
+                    {
+                        operation.Abort();
+                    }
                 }
             }
             catch (Exception ex)

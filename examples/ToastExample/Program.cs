@@ -99,10 +99,11 @@ namespace ToastExample
 
             Console.WriteLine();
             Console.WriteLine("== ToastActivation: clicks to console command lines");
-            foreach (var toast in shown)
+            // Each toast's launch arguments, then the arguments of each of its buttons that has an action.
+            foreach (var click in shown.SelectMany(ArgumentsOf))
             {
-                string launch = LaunchOf(toast);
-                Console.WriteLine("Activate(" + launch + ")");
+                string launch = click.Value;
+                Console.WriteLine(click.Key + ": Activate(" + launch + ")");
                 log.Clear();
                 new ToastActivation().Activate(AppId, launch, null, 0);
                 foreach (Match m in log.Lines.Select(l => StartFailure.Match(l)).Where(m => m.Success))
@@ -142,9 +143,9 @@ namespace ToastExample
                 Console.WriteLine("trackEvent(null, ...): " + e.GetType().Name + ": " + e.Message.Replace(Environment.NewLine, " "));
             }
             tracker.Stop();
-            // 4 alert groups shown, 4 clicks tracked, 4 GoogleTrackCom calls.
+            // 4 alert groups shown, 4 toast and 1 button clicks tracked, 4 GoogleTrackCom calls.
             Console.WriteLine("the stand-in recorded:");
-            foreach (var hit in WaitForHits(analytics, hitsBefore + 12).Skip(hitsBefore))
+            foreach (var hit in WaitForHits(analytics, hitsBefore + 13).Skip(hitsBefore))
                 Console.WriteLine("  " + hit);
             return 0;
         }
@@ -207,11 +208,14 @@ namespace ToastExample
             callback.DynamicInvoke(evt);
         }
 
-        static string LaunchOf(ToastNotification toast)
+        static IEnumerable<KeyValuePair<string, string>> ArgumentsOf(ToastNotification toast)
         {
             var doc = new System.Xml.XmlDocument();
             doc.LoadXml(toast.Content.GetXml());
-            return doc.DocumentElement.GetAttribute("launch");
+            yield return new KeyValuePair<string, string>("toast", doc.DocumentElement.GetAttribute("launch"));
+            foreach (System.Xml.XmlElement button in doc.GetElementsByTagName("action"))
+                if (button.GetAttribute("arguments") != "")
+                    yield return new KeyValuePair<string, string>("button '" + button.GetAttribute("content") + "'", button.GetAttribute("arguments"));
         }
 
         /// <summary>GoogleTracker posts each hit on its own thread; waits until the stand-in holds them.</summary>

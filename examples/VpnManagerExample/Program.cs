@@ -7,6 +7,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using BridaRex.Utils;
+using ConsoleCommonGlobalModels.Utils;
 using NdkCoreApiLib;
 using NdkHost;
 using PSCCGUIUtilsLib;
@@ -118,8 +119,14 @@ namespace VpnManagerExample
             global.ProductInfoData.ProductURLs = new DictionaryEx<string, string> { { "URL_GOOGLE_ANALYTICS", server + "/collect" } };
             global.ProductInfoData.ProductProperties = new DictionaryEx<string, object>
             {
+                { "AnalyticsId", "example-client" }, { "AnalyticsConnectionRetriesProperty", "UA-1000-9" },
                 { "ExternalToolsProperty", "UA-1000-3" }, { "AnalyticsPASProperty", "UA-1000-4" }, { "HasMyAccount", false }
             };
+            // Hits queued on disk by earlier runs would go out after each good hit: empty the queue first.
+            var pendings = GoogleTrackerPendings.Instance();
+            while (pendings.GetPendingItem() != null)
+                pendings.Remove(pendings.GetPendingItem());
+            int hitsBefore = Hits(server).Length;
             var status = new PrintingListener("status");
             var traffic = new PrintingListener("traffic");
             vpn.AddStatusConnectionChange(status);
@@ -175,7 +182,24 @@ namespace VpnManagerExample
             Console.WriteLine("Login (client credentials) = " + PrintingListener.Show(auth.Login(Options("LIST_SCOPES", Scopes("vpn")))));
             Console.WriteLine("-- error path: the refresh token already used");
             Console.WriteLine("RefreshToken = " + PrintingListener.Show(auth.RefreshToken(Options("TOKEN", login.GetElement("TOKEN"), "REFRESH_TOKEN", login.GetElement("REFRESH_TOKEN")))));
+
+            // GoogleTracker posts each hit on its own thread: waits until no more arrive.
+            Console.WriteLine("== the analytics collector (" + server + "/collect) recorded:");
+            string[] hits = Hits(server);
+            for (int count = -1; count != hits.Length; hits = Hits(server))
+            {
+                count = hits.Length;
+                Thread.Sleep(1000);
+            }
+            foreach (string hit in hits.Skip(hitsBefore))
+                Console.WriteLine("  " + hit);
             return 0;
+        }
+
+        static string[] Hits(string server)
+        {
+            using (var client = new System.Net.WebClient())
+                return client.DownloadString(server + "/collect").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
         }
 
         static NDKStringMap Options(params object[] pairs)

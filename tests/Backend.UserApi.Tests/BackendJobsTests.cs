@@ -172,14 +172,17 @@ public class BackendJobsTests
     }
 
     [Fact]
-    public async Task BypassDomainsSplitsTheFileIntoLines()
+    public async Task BypassDomainsGivesTheLinesOfAPlainTextListAndAMissingListItsError()
     {
         using var backend = new TestBackend();
-        backend.Server.PutRemoteFile("carrier-1", "bpl", "h1", "{\"result\":\"OK\",\n\"v\":1}\n");
+        backend.Server.PutRemoteFile("carrier-1", "bpl", "h1", "a.corp.test\nb.corp.test\n\nc.corp.test\n");
         var domains = await backend.Service.BypassDomainsAsync(new BypassDomainsParams("carrier-1", backend.Server.BaseUri.ToString(), "h1"));
+        var missing = await backend.Service.BypassDomainsAsync(new BypassDomainsParams("carrier-1", backend.Server.BaseUri.ToString(), "nope"));
 
         Assert.True(domains.RequestSucceeded);
-        Assert.Equal(new[] { "{\"result\":\"OK\",", "\"v\":1}" }, domains.Domains);
+        Assert.Equal(new[] { "a.corp.test", "b.corp.test", "c.corp.test" }, domains.Domains);
+        Assert.Equal(ResponseResult.NotFound, missing.Result);
+        Assert.Null(missing.Domains);
     }
 
     [Fact]

@@ -21,13 +21,8 @@ internal sealed class BypassDomainsResponseMapper : ResponseMapper<BypassDomains
     {
         var response = base.FromResponse(content, message);
 
-        // This goes on when either deserialization or the request succeeded.
-        if (response is not { DeserializingSucceeded: true } && response is not { RequestSucceeded: true })
-        {
-            return response;
-        }
-
-        if (string.IsNullOrEmpty(content))
+        // A list file carries no result string: only a 200 reply with a body goes on.
+        if (response.Metadata?.StatusCode != System.Net.HttpStatusCode.OK || string.IsNullOrEmpty(content))
         {
             return response;
         }
@@ -36,6 +31,7 @@ internal sealed class BypassDomainsResponseMapper : ResponseMapper<BypassDomains
         var domains = content.Split(NewLineSeparator, StringSplitOptions.RemoveEmptyEntries);
 
         response.Domains = [.. domains];
+        response.SetResult(response.RawResult, Model.Enums.ResponseResult.Ok);
 
         return response;
     }

@@ -50,7 +50,7 @@ namespace Hydra.Sdk.Vpn.Service
 
                 var port = hydraServer.Port;
 
-                var settings = parameters;
+                var settings = new HydraConfigParams(parameters);
                 settings.ManagementPort = port;
 
                 var config = hydraConfig.GetHydraConfig(settings);

@@ -121,6 +121,20 @@ namespace BridaRex.Tests.Hydra
         }
 
         [Fact]
+        public async Task ASecondConnectWithTheSameParametersGetsTheSameBypassRules()
+        {
+            var parameters = Parameters();
+            var server = HydraIoc.Container.Resolve<HydraServer>();
+            await client.Connect(parameters);
+            string first = JObject.Parse(server.Configuration)["modules"]["viper"]["dns-proxy"].ToString();
+            await client.Disconnect();
+
+            await client.Connect(parameters);
+
+            Assert.Equal(first, JObject.Parse(server.Configuration)["modules"]["viper"]["dns-proxy"].ToString());
+        }
+
+        [Fact]
         public async Task ExecutablesWhoseHashMatchesAreNotRewritten()
         {
             await client.Connect(Parameters());

@@ -72,20 +72,20 @@ namespace BridaRex.Tests.Toast
 
         private static ILookup<string, string> Fields(string hit)
         {
-            return hit.Split('&').Where(p => p.Length > 0).Select(p => p.Split(new[] { '=' }, 2)).ToLookup(p => p[0], p => p[1]);
+            return hit.Split('&').Where(p => p.Length > 0).Select(p => p.Split(new[] { '=' }, 2)).ToLookup(p => p[0], p => WebUtility.UrlDecode(p[1]));
         }
 
         [Fact]
-        public void AnEventHitCarriesTheTrackingIdOfThePropertyAndOnlyTheFieldsGiven()
+        public void AnEventHitCarriesTheTrackingIdOfThePropertyAndOnlyTheFieldsGivenWhole()
         {
             ToastHost.Start(url);
             var tracker = new GoogleTrackCom();
 
-            tracker.trackEvent("AnalyticsDefaultProperty", "ACTIONS", "ACTION_TEST", "label", "7");
+            tracker.trackEvent("AnalyticsDefaultProperty", "ACTIONS", "ACTION_TEST", "Tips & tricks", "7");
             tracker.trackEvent("AnalyticsDefaultProperty", "ACTIONS", "ACTION_BARE", "", "");
 
             var full = Fields(Hit("ea=ACTION_TEST"));
-            Assert.Equal(new[] { "1", "UA-1000-1", "event", "ACTIONS", "label", "7" },
+            Assert.Equal(new[] { "1", "UA-1000-1", "event", "ACTIONS", "Tips & tricks", "7" },
                          new[] { "v", "tid", "t", "ec", "el", "ev" }.Select(k => full[k].Single()));
             var bare = Fields(Hit("ea=ACTION_BARE"));
             Assert.False(bare.Contains("el") || bare.Contains("ev"));
@@ -118,7 +118,7 @@ namespace BridaRex.Tests.Toast
             for (int i = 0; i < 100 && queued == null; i++, Thread.Sleep(50))
             {
                 queued = pendings.GetPendingItem();
-                if (queued != null && !queued.Url.Contains("dh=queued failure"))
+                if (queued != null && !queued.Url.Contains("dh=queued+failure"))
                 {
                     pendings.Remove(queued);
                     queued = null;
@@ -127,13 +127,13 @@ namespace BridaRex.Tests.Toast
 
             Assert.NotNull(queued);
             Assert.Contains("tid=UA-1000-9", queued.Url);
-            Assert.Contains("dh=queued failure", queued.Url);
+            Assert.Contains("dh=queued+failure", queued.Url);
 
             ToastHost.Start(url);
             tracker.trackException("AnalyticsDefaultProperty", "good", false);
 
             Assert.NotNull(Hit("dh=good"));
-            Assert.Equal(queued.Url, Hit("dh=queued failure"));
+            Assert.Equal(queued.Url, Hit("dh=queued+failure"));
             for (int i = 0; i < 100 && pendings.GetPendingItem()?.Url == queued.Url; i++)
                 Thread.Sleep(50);
             Assert.NotEqual(queued.Url, pendings.GetPendingItem()?.Url);

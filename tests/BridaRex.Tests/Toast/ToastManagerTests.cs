@@ -53,7 +53,7 @@ namespace BridaRex.Tests.Toast
             XElement xml = XElement.Parse(toast.Content.GetXml());
             Assert.Equal("{\"Id\":\"AskToUser\",\"Action\":\"FullReports\"}", (string)xml.Attribute("launch"));
             Assert.Equal(new[] { "1 Program blocked", @"C:\tools\setup.exe" }, xml.Descendants("text").Select(t => t.Value));
-            Assert.Equal(new[] { "Allow=allow", "Block=block" },
+            Assert.Equal(new[] { "Allow={\"Id\":\"AskToUser\",\"Action\":\"allow\"}", "Block={\"Id\":\"AskToUser\",\"Action\":\"block\"}" },
                          xml.Descendants("action").Select(a => a.Attribute("content").Value + "=" + a.Attribute("arguments").Value));
             Assert.Equal("AppControl", toast.Group);
             Assert.InRange((toast.ExpirationTime.Value - DateTimeOffset.Now).TotalHours, 23.9, 24);
@@ -102,7 +102,26 @@ namespace BridaRex.Tests.Toast
         }
 
         [Fact]
-        public void AButtonArgumentOrAnUnknownActionStartsNothing()
+        public void AButtonClickStartsTheConsoleAsAClickOnTheToastForItsAction()
+        {
+            ctx.AlertPool.Add(true, "{G8}", Alert("FormType", 16, "ActionCenterText", "VPN off", "NotifButtonsCount", 2,
+                                                  "NotifButton1", "Open VPN", "NotifButtonAction1", "DashboardVPN",
+                                                  "NotifButton2", "Reports", "NotifButtonAction2", "FullReports"));
+            var arguments = Show().Select(t => XElement.Parse(t.Content.GetXml())).Single()
+                                  .Descendants("action").Select(a => a.Attribute("arguments").Value).ToArray();
+
+            using (var log = new Log())
+            {
+                foreach (string args in arguments)
+                    new ToastActivation().Activate(AppId, args, null, 0);
+
+                Assert.Contains("CommandLine='/Home:Show:VPN '", log.Text);
+                Assert.Contains("CommandLine='/App:Reports /Report:All '", log.Text);
+            }
+        }
+
+        [Fact]
+        public void AnArgumentThatIsNoLaunchJsonOrAnUnknownActionStartsNothing()
         {
             using (var log = new Log())
             {

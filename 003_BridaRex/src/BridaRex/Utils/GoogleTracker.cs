@@ -447,7 +447,7 @@ namespace BridaRex.Utils
                         if (post_data != "") post_data += "&";
                         if (values[key] != null)
                         {
-                            post_data += key + "=" + System.Net.WebUtility.HtmlEncode(values[key].ToString());
+                            post_data += key + "=" + System.Net.WebUtility.UrlEncode(values[key].ToString());
                         }
 
                     }

@@ -250,6 +250,11 @@ namespace CallaVel.COM.Classes
                         // A missing key leaves text or action null, and the button is still added.
                         COMUtils.CallMethod(() => { actionButton.text = Convert.ToString(configAlert.GetElement("NotifButton" + i.ToString())); });
                         COMUtils.CallMethod(() => { actionButton.action = Convert.ToString(configAlert.GetElement("NotifButtonAction" + i.ToString())); });
+                        // A button with an action carries the same launch JSON as the toast, with its own action.
+                        if (!String.IsNullOrEmpty(actionButton.action))
+                        {
+                            actionButton.action = JsonConvert.SerializeObject(new ToastInfo() { Id = typeValue.ToString(), Action = actionButton.action });
+                        }
 
                         buttonsToCreate.Add(actionButton);
                     }
@@ -441,7 +446,7 @@ namespace CallaVel.COM.Classes
                 var actions = new ToastActionsCustom();
                 foreach (var button in buttons)
                 {
-                    // Each button's argument is its action string.
+                    // Each button's argument is its launch JSON (or nothing, without an action).
                     actions.Buttons.Add(new ToastButton(button.text, button.action));
                 }
                 content.Actions = actions;
@@ -571,8 +576,7 @@ namespace CallaVel.COM.Classes
             ToastInfo alert = null;
             try
             {
-                // invokedArgs is the launch JSON built in LaunchToast; button clicks pass the
-                // plain action string, which fails here and is only logged.
+                // invokedArgs is the launch JSON built in LaunchToast, for the toast or one of its buttons.
                 alert = JsonConvert.DeserializeObject<ToastInfo>(invokedArgs);
             }
             catch (Exception e)
