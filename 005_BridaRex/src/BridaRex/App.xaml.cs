@@ -111,7 +111,6 @@ namespace BridaRex
             if (MainWindow.WindowState == WindowState.Minimized)
                 MainWindow.WindowState = WindowState.Normal;
             MainWindow.Activate();
-            Messenger.Default.Send(new MessengerTokens.CommandLineRefreshMessage());
         }
 
         /// <summary>

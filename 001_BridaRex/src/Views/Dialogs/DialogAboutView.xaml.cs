@@ -13,6 +13,7 @@ namespace BridaRex.Views.Dialogs
         public DialogAboutView()
         {
             InitializeComponent();
+            btnClose.Click += (s, e) => Close();
         }
     }
 }

@@ -57,6 +57,32 @@ namespace BridaRex.UserControls
             }
         }
 
+        /// <summary>
+        /// Each caption button acts on ParentWindow; without a window it does nothing.
+        /// </summary>
+        private void MinimizeButton_Click(object sender, RoutedEventArgs e)
+        {
+            if (ParentWindow is Window window)
+                window.WindowState = WindowState.Minimized;
+        }
+
+        private void RestoreButton_Click(object sender, RoutedEventArgs e)
+        {
+            if (ParentWindow is Window window)
+                window.WindowState = WindowState.Normal;
+        }
+
+        private void MaximizeButton_Click(object sender, RoutedEventArgs e)
+        {
+            if (ParentWindow is Window window)
+                window.WindowState = WindowState.Maximized;
+        }
+
+        private void CloseButton_Click(object sender, RoutedEventArgs e)
+        {
+            (ParentWindow as Window)?.Close();
+        }
+
         #region Control UI properties
 
         public static readonly DependencyProperty MinimizeVisibleProperty = DependencyProperty.Register(
