@@ -39,6 +39,7 @@ namespace BridaRex.Converters
                         // the file stream, which is closed below.
                         MemoryStream memStream = new MemoryStream();
                         stream.CopyTo(memStream);
+                        memStream.Seek(0, SeekOrigin.Begin);
 
                         // The test is case-sensitive and matches anywhere in the path, so ".JPG"
                         // files take the generic branch.
