@@ -136,9 +136,9 @@ namespace BridaRex.Models.Alerts
                             GridInfo date = new GridInfo();
                             date.FieldName = dateField;
                             // CreationUnixTime is seconds since the Unix epoch in UTC; for example
-                            // 86400 gives 2 January 1970 00:00 UTC. The value is formatted without
-                            // converting to local time.
-                            DateTime dt1 = new DateTime(1970, 01, 01, 0, 0, 0, 0, System.DateTimeKind.Utc).AddSeconds(dateCreation);
+                            // 86400 gives 2 January 1970 00:00 UTC. The value is converted to local
+                            // time before formatting.
+                            DateTime dt1 = new DateTime(1970, 01, 01, 0, 0, 0, 0, System.DateTimeKind.Utc).AddSeconds(dateCreation).ToLocalTime();
                             date.FieldValue = dt1.ToShortDateString() + " " + dt1.ToShortTimeString();
                             infoList.Add(date);
                         }
