@@ -87,7 +87,7 @@ namespace BridaRex.Models.Common.ParentalControl
             return res;
         }
         /// <summary>
-        /// Flips active back only when the event data cannot be read. Active is raised either way
+        /// Flips active back when the event data cannot be read or reports a failed activation. Active is raised either way
         /// so bindings read it again.
         /// </summary>
         private void ActivationResultCallback(INDKEvent data)
@@ -95,7 +95,7 @@ namespace BridaRex.Models.Common.ParentalControl
             if (data != null)
             {
                 bool result = false;
-                if (!COMUtils.SUCCEEDED(COMUtils.CallMethod(() => { result = Convert.ToBoolean(data.GetEventData()); })))
+                if (!COMUtils.SUCCEEDED(COMUtils.CallMethod(() => { result = Convert.ToBoolean(data.GetEventData()); })) || !result)
                 {
                     active = !active;
                 }
