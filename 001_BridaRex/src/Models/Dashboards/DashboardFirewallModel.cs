@@ -322,18 +322,25 @@ namespace BridaRex.Models.Dashboards
             // Writes the field, not ZoneValue, because that setter would send the zone just read
             // back to the service through SetZone.
             zoneValue = 0;
+            this.WorkIsChecked = false;
+            this.PublicIsChecked = false;
             this.HomeIsChecked = true;
           }
           else if (zone == ZONE_STATUS.WORK.ToString())
           {
             zoneValue = 1;
+            this.HomeIsChecked = false;
+            this.PublicIsChecked = false;
             this.WorkIsChecked = true;
           }
           else
           {
             zoneValue = 2;
+            this.HomeIsChecked = false;
+            this.WorkIsChecked = false;
             this.PublicIsChecked = true;
           }
+          this.RaisePropertyChanged("ZoneValue");
         }
 
         INDKStringMap countersData = null;
