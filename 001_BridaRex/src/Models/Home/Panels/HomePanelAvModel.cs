@@ -141,6 +141,17 @@ namespace BridaRex.Models.Home.Panels
                 });
             }
 
+            if (listenerAdiag != null)
+            {
+                ICGUIProdAdiag ptrConsoleAdiag = NDKProxy.getInstance().getObject("PSCCGUIUtils.ConsoleNotifications") as ICGUIProdAdiag;
+                if (ptrConsoleAdiag != null)
+                    COMUtils.CallMethod(() => {
+                        ptrConsoleAdiag.RemoveListener(listenerAdiag);
+                    });
+                listenerAdiag.NotifCallback -= ListenerAdiag_NotifCallback;
+                listenerAdiag = null;
+            }
+
             base.FinalizeEx();
         }
 
@@ -290,7 +301,7 @@ namespace BridaRex.Models.Home.Panels
                 ICGUIProdAdiag ptrConsoleAdiag = ndkProxy.getObject("PSCCGUIUtils.ConsoleNotifications") as ICGUIProdAdiag;
                 if (ptrConsoleAdiag != null)
                 {
-                    // The notification listener is created and registered only on the first call.
+                    // The notification listener is created and registered only when none is registered.
                     // Later refreshes reuse it, so it is never subscribed twice.
                     if (listenerAdiag == null)
                     {
