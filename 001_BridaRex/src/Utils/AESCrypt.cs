@@ -103,7 +103,7 @@ namespace BridaRex.Utils
                 }
                 catch (Exception)
                 {
-
+                    throw;
                 }
             }
         }
@@ -131,7 +131,7 @@ namespace BridaRex.Utils
                 }
                 catch (Exception)
                 {
-
+                    throw;
                 }
             }
         }
