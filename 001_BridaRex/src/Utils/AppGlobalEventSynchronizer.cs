@@ -171,6 +171,9 @@ namespace BridaRex.Utils
             {
                 if (disposing)
                 {
+                    StopMonitoringEvent();
+                    if ((m_thread != null) && m_thread.IsAlive)
+                        m_thread.Join();
                     if (eventWaitHandle != null)
                         eventWaitHandle.Dispose();
                     if (closeWaitHandle != null)
