@@ -277,7 +277,7 @@ namespace BridaRex.Utils
         _rowsPerPage = Convert.ToInt32(rowsPerPage);
 
       // Calculate number of pages.
-      double rows = CountRows(_documentSource.ItemsSource);
+      double rows = CountRows(CollectionViewSource.GetDefaultView(_documentSource.ItemsSource));
       // With no items, _pageCount stays 0.
       if (rows > 0)
         _pageCount = Convert.ToInt32(Math.Ceiling(rows / rowsPerPage));
@@ -292,7 +292,7 @@ namespace BridaRex.Utils
       DockPanel grid = new DockPanel();
       grid.LastChildFill = true;
       grid.VerticalAlignment = VerticalAlignment.Top;
-      grid.Height = _availableHeight;
+      grid.Height = PageSize.Height - (PageMargin.Top + PageMargin.Bottom);
 
       // Add document header.
       ContentControl header = new ContentControl();
@@ -311,9 +311,11 @@ namespace BridaRex.Utils
       {
           Grid wrappedGrid = content;
           // The table is shrunk to the printable width but never enlarged: a width of 700 against
-          // a 1000-wide grid gives 0.7. A gridWidth of 0 makes the quotient infinite, so the scale
+          // a 1000-wide grid gives 0.7. A width of 0 makes the quotient infinite, so the scale
           // is 1.
-          double scale = Math.Min(1, (PageSize.Width - PageMargin.Left - PageMargin.Right) / gridWidth);
+          wrappedGrid.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+          double tableWidth = Math.Max(gridWidth, wrappedGrid.DesiredSize.Width);
+          double scale = Math.Min(1, (PageSize.Width - PageMargin.Left - PageMargin.Right) / tableWidth);
           ScaleTransform st = new ScaleTransform();
           st.ScaleX = scale;
           st.ScaleY = scale;
