@@ -33,7 +33,7 @@ namespace BridaRex.Utils
 
         /// <summary>
         /// Converts a native or extended path to an ordinary path by stripping known prefixes. For
-        /// example "\\?\C:\x" becomes "C:\x" and "\??\UNC\srv\share" becomes "srv\share". The input
+        /// example "\\?\C:\x" becomes "C:\x" and "\??\UNC\srv\share" becomes "\\srv\share". The input
         /// needs at least eight characters whenever it starts with "\\?\" or "\??\", or indexing
         /// throws. An empty string also throws.
         /// </summary>
@@ -59,7 +59,7 @@ namespace BridaRex.Utils
                             {
                                     /* \\?\UNC\????????\?????\?????... */
 
-                                wszDosPathName = @"\" + wszNtPathName.Substring(8);
+                                wszDosPathName = @"\\" + wszNtPathName.Substring(8);
                             }
                             else
                             {
@@ -98,9 +98,9 @@ namespace BridaRex.Utils
                                    'C' == wszNtPathName[6] &&
                                    '\\' == wszNtPathName[7] )
                                 {
-                                    // Unlike the "\\?\UNC\" branch, no leading backslash is
-                                    // restored here, so the result lacks the UNC double slash.
-                                    wszDosPathName = wszNtPathName.Substring(8);
+                                    // As in the "\\?\UNC\" branch, the leading double backslash
+                                    // is restored here, so the result is a UNC path.
+                                    wszDosPathName = @"\\" + wszNtPathName.Substring(8);
                                 }
                                 else
                                 {
@@ -136,7 +136,7 @@ namespace BridaRex.Utils
                 {
                     if (System.Environment.ExpandEnvironmentVariables("%WINDIR%").Length <= wszNtPathName.Length + 260)
                     {
-                        wszDosPathName = @"\" + wszNtPathName;
+                        wszDosPathName = System.Environment.ExpandEnvironmentVariables("%WINDIR%") + @"\" + wszNtPathName;
                     }
                 }
                 else
