@@ -260,9 +260,9 @@ namespace BridaRex.Utils
                 if (hashValues != null)
                 {
                     hashValues.Add("t", "social");
-                    hashValues.Add("dh", action);
-                    hashValues.Add("dp", network);
-                    hashValues.Add("dt", target);
+                    hashValues.Add("sa", action);
+                    hashValues.Add("sn", network);
+                    hashValues.Add("st", target);
                     postData(hashValues);
                 }
             }
@@ -275,8 +275,8 @@ namespace BridaRex.Utils
                 Hashtable hashValues = baseValues(trackingID);
                 // Unlike the other methods, this one has no null check on the hashtable.
                 hashValues.Add("t", "exception");
-                hashValues.Add("dh", description);
-                hashValues.Add("dp", fatal ? "1" : "0");
+                hashValues.Add("exd", description);
+                hashValues.Add("exf", fatal ? "1" : "0");
                 postData(hashValues);
             }
         }
