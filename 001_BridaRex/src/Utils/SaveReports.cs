@@ -163,7 +163,8 @@ namespace BridaRex.Utils
                     currentLine.Append(',');
                 }
                 // Drops the comma after the last value.
-                currentLine.Remove(currentLine.Length - 1, 1);
+                if (row.Count > 0)
+                    currentLine.Remove(currentLine.Length - 1, 1);
                 currentLine.AppendLine();
             }
 
