@@ -26,6 +26,7 @@ namespace BridaRex.Utils
                     w.DoWork += new DoWorkEventHandler(W_DoWork);
                     w.WorkerSupportsCancellation = true;
                     w.RunWorkerCompleted += new RunWorkerCompletedEventHandler(W_RunWorkerCompleted);
+                    frame.Continue = true;
                     w.RunWorkerAsync();
                     // Stays in this nested loop until RunWorkerCompleted clears frame.Continue.
                     // The caller needs a thread that has a Dispatcher.
@@ -77,6 +78,7 @@ namespace BridaRex.Utils
                     w.DoWork += new DoWorkEventHandler(W_DoWork);
                     w.WorkerSupportsCancellation = true;
                     w.RunWorkerCompleted += new RunWorkerCompletedEventHandler(W_RunWorkerCompleted);
+                    frame.Continue = true;
                     w.RunWorkerAsync();
                     Dispatcher.PushFrame(frame);
                     w.DoWork -= new DoWorkEventHandler(W_DoWork);
