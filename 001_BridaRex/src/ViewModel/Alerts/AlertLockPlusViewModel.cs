@@ -84,8 +84,8 @@ namespace BridaRex.ViewModel.Alerts
             if (action != null)
             {
                 INDKStringMap alertData = null;
-                // The link always uses element 0 of ListAlerts, not the current alert.
-                int result = COMUtils.CallMethod(() => alertData = DataModel.LocalData.ListAlerts.GetAt(0) as INDKStringMap, false);
+                // The link uses the current alert; CurrentIndex is one-based.
+                int result = COMUtils.CallMethod(() => alertData = DataModel.LocalData.ListAlerts.GetAt(DataModel.LocalData.CurrentIndex - 1) as INDKStringMap, false);
 
                 if (COMUtils.SUCCEEDED(result))
                 {
