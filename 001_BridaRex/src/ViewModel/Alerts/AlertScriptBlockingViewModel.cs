@@ -83,8 +83,8 @@ namespace BridaRex.ViewModel.Alerts
             if (action != null)
             {
                 INDKStringMap alertData = null;
-                // The folder link reads the first alert in the list, not the one currently shown.
-                int result = COMUtils.CallMethod(() => alertData = DataModel.LocalData.ListAlerts.GetAt(0) as INDKStringMap, false);
+                // The folder link reads the alert currently shown; CurrentIndex counts from one.
+                int result = COMUtils.CallMethod(() => alertData = DataModel.LocalData.ListAlerts.GetAt(DataModel.LocalData.CurrentIndex - 1) as INDKStringMap, false);
 
                 if (COMUtils.SUCCEEDED(result))
                 {
