@@ -98,8 +98,8 @@ namespace BridaRex.ViewModel.Alerts
             if (action != null)
             {
                 INDKStringMap alertData = null;
-                // The folder link always takes element 0 of the list, not the selected alert.
-                int result = COMUtils.CallMethod(() => alertData = DataModel.LocalData.ListAlerts.GetAt(0) as INDKStringMap, false);
+                // The folder link takes the selected alert; CurrentIndex is one-based.
+                int result = COMUtils.CallMethod(() => alertData = DataModel.LocalData.ListAlerts.GetAt(DataModel.LocalData.CurrentIndex - 1) as INDKStringMap, false);
 
                 if (COMUtils.SUCCEEDED(result))
                 {
