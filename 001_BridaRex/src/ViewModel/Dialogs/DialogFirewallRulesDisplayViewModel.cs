@@ -38,8 +38,8 @@ namespace BridaRex.ViewModel.Dialogs
 			TextFilterCommand = new GalaSoft.MvvmLight.Command.RelayCommand<string>(TextFilter);
 			SortingCommand = new GalaSoft.MvvmLight.Command.RelayCommand<System.Windows.Controls.DataGridSortingEventArgs>(Sorting);
 
-			// The listener is added to the shared save singleton. WindowClosed detaches only the
-			// PropertyChanged handler, so this listener stays in its list.
+			// The listener is added to the shared save singleton. WindowClosed removes it from
+			// that list together with the PropertyChanged handler.
 			Models.Common.Firewall.SyncSaveRules.getInstance().listeners.Add(saveListener);
 			Models.Common.Firewall.SyncSaveRules.getInstance().PropertyChanged += ConfigFirewallViewModel_PropertyChanged;
 		}
@@ -63,6 +63,7 @@ namespace BridaRex.ViewModel.Dialogs
 			MessengerInstance.Unregister<Utils.MessengerTokens.GlobalActionMessage>(this, GlobalActionMessage);
 			// FinalizeEx is called both on close and on a ROLLBACK action, so it may run twice for
 			// one model.
+			Models.Common.Firewall.SyncSaveRules.getInstance().listeners.Remove(saveListener);
 			if(DataModel != null) DataModel.LocalData.FinalizeEx();
 			Models.Common.Firewall.SyncSaveRules.getInstance().PropertyChanged -= ConfigFirewallViewModel_PropertyChanged;
 		}
