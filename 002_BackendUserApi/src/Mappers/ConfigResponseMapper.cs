@@ -32,10 +32,10 @@ internal sealed class ConfigResponseMapper : ResponseMapper<ConfigResponse>
         var regex = new Regex("([\"'])(?:(?=(\\\\?))\\2.)*?\\1");
         var matches = regex.Matches(data);
 
-        // An odd number of matches makes i + 1 go out of range. A repeated key makes Add throw.
-        for (var i = 0; i < matches.Count; i = i + 2)
+        // A trailing unpaired match is skipped. A repeated key keeps its last value.
+        for (var i = 0; i + 1 < matches.Count; i = i + 2)
         {
-            response.Config.Add(matches[i].Value, matches[i + 1].Value);
+            response.Config[matches[i].Value] = matches[i + 1].Value;
         }
     }
 
