@@ -17,7 +17,7 @@ internal sealed class ProvideResponseMapper : ResponseMapper<ProvideResponse>
     {
         var response = base.FromResponse(content, message);
 
-        if (response != null)
+        if (response != null && response.DeserializingSucceeded)
         {
             var tmp = JsonConvert.DeserializeObject<dynamic>(content);
 
