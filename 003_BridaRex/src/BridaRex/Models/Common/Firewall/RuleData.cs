@@ -184,43 +184,43 @@ namespace BridaRex.Models.Common.Firewall
                     hr = COMUtils.CallMethod(() => { objRule.SetDescript(Descript); });
                     if (COMUtils.SUCCEEDED(hr))
                     {
-                        COMUtils.CallMethod(() => { objRule.SetPriority(Priority); });
+                        hr = COMUtils.CallMethod(() => { objRule.SetPriority(Priority); });
                     }
                     if (COMUtils.SUCCEEDED(hr))
                     {
-                        COMUtils.CallMethod(() => { objRule.SetAction(Action); });
+                        hr = COMUtils.CallMethod(() => { objRule.SetAction(Action); });
                     }
                     if (COMUtils.SUCCEEDED(hr))
                     {
-                        COMUtils.CallMethod(() => { objRule.SetIPDestiny(DestinyIp); });
+                        hr = COMUtils.CallMethod(() => { objRule.SetIPDestiny(DestinyIp); });
                     }
                     if (COMUtils.SUCCEEDED(hr))
                     {
-                        COMUtils.CallMethod(() => { objRule.SetIPSource(SourceIp); });
+                        hr = COMUtils.CallMethod(() => { objRule.SetIPSource(SourceIp); });
                     }
                     if (COMUtils.SUCCEEDED(hr))
                     {
-                        COMUtils.CallMethod(() => { objRule.SetMACDestiny(DestinyMac); });
+                        hr = COMUtils.CallMethod(() => { objRule.SetMACDestiny(DestinyMac); });
                     }
                     if (COMUtils.SUCCEEDED(hr))
                     {
-                        COMUtils.CallMethod(() => { objRule.SetMACSource(SourceMac); });
+                        hr = COMUtils.CallMethod(() => { objRule.SetMACSource(SourceMac); });
                     }
                     if (COMUtils.SUCCEEDED(hr))
                     {
-                        COMUtils.CallMethod(() => { objRule.SetPortDestiny(DestinyPort); });
+                        hr = COMUtils.CallMethod(() => { objRule.SetPortDestiny(DestinyPort); });
                     }
                     if (COMUtils.SUCCEEDED(hr))
                     {
-                        COMUtils.CallMethod(() => { objRule.SetPortSource(SourcePort); });
+                        hr = COMUtils.CallMethod(() => { objRule.SetPortSource(SourcePort); });
                     }
                     if (COMUtils.SUCCEEDED(hr))
                     {
-                        COMUtils.CallMethod(() => { objRule.SetZone(ZoneFlags); });
+                        hr = COMUtils.CallMethod(() => { objRule.SetZone(ZoneFlags); });
                     }
                     if (COMUtils.SUCCEEDED(hr))
                     {
-                        COMUtils.CallMethod(() => { objRule.SetProtocolType(Convert.ToUInt32(ProtocolFlags)); });
+                        hr = COMUtils.CallMethod(() => { objRule.SetProtocolType(Convert.ToUInt32(ProtocolFlags)); });
                         if (ProtocolFlags == 1)
                         {
                             INDKList listICMP = proxy.getObject("Ndk.List") as INDKList;
@@ -232,26 +232,26 @@ namespace BridaRex.Models.Common.Firewall
                                     COMUtils.CallMethod(() => { listICMP.Add(item); });
                                 }
 
-                                COMUtils.CallMethod(() => { objRule.SetICMPValues(listICMP); });
+                                hr = COMUtils.CallMethod(() => { objRule.SetICMPValues(listICMP); });
                             }
                         }
                         else
                         {
-                            COMUtils.CallMethod(() => { objRule.SetICMPValues(null); });
+                            hr = COMUtils.CallMethod(() => { objRule.SetICMPValues(null); });
                         }
                     }
                     COMUtils.CallMethod(() => { objRule.SetProtocolType(Convert.ToUInt32(ProtocolFlags)); });
                     if (COMUtils.SUCCEEDED(hr))
                     {
-                        COMUtils.CallMethod(() => { objRule.SetDirection(Direction); });
+                        hr = COMUtils.CallMethod(() => { objRule.SetDirection(Direction); });
                     }
                     if (COMUtils.SUCCEEDED(hr))
                     {
-                        COMUtils.CallMethod(() => { objRule.SetPathType(PathType); });
+                        hr = COMUtils.CallMethod(() => { objRule.SetPathType(PathType); });
                     }
                     if (COMUtils.SUCCEEDED(hr) && 1 != PathType)
                     {
-                        COMUtils.CallMethod(() => { objRule.SetPath(Path); });
+                        hr = COMUtils.CallMethod(() => { objRule.SetPath(Path); });
                     }
 
                     //That's all.
