@@ -91,6 +91,7 @@ namespace BridaRex.Utils
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             }
         }
@@ -125,7 +126,7 @@ namespace BridaRex.Utils
                 }
                 catch (Exception)
                 {
-
+                    throw;
                 }
             }
         }
