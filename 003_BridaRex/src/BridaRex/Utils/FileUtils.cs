@@ -13,7 +13,22 @@ namespace BridaRex.Utils
             try
             {
                 var directroyInfo = Directory.GetAccessControl(folderPath);
-                return true;
+                var rules = directroyInfo.GetAccessRules(true, true, typeof(SecurityIdentifier));
+                var identity = WindowsIdentity.GetCurrent();
+                bool allowed = false, denied = false;
+                foreach (FileSystemAccessRule rule in rules)
+                {
+                    var sid = rule.IdentityReference as SecurityIdentifier;
+                    if (sid == null || (!sid.Equals(identity.User) && (identity.Groups == null || !identity.Groups.Contains(sid))))
+                        continue;
+                    if ((rule.FileSystemRights & FileSystemRights.WriteData) == 0)
+                        continue;
+                    if (rule.AccessControlType == AccessControlType.Deny)
+                        denied = true;
+                    else
+                        allowed = true;
+                }
+                return allowed && !denied;
             }
             catch (UnauthorizedAccessException)
             {
@@ -43,7 +58,7 @@ namespace BridaRex.Utils
                                 && (wszNtPathName[6] == 'C')
                                 && (wszNtPathName[7] == '\\'))
                             {
-                                wszDosPathName = "\\" + wszNtPathName.Substring(8);
+                                wszDosPathName = "\\\\" + wszNtPathName.Substring(8);
                             }
                             else
                             {
@@ -74,7 +89,7 @@ namespace BridaRex.Utils
                             && (wszNtPathName[6] == 'C')
                             && (wszNtPathName[7] == '\\'))
                         {
-                            wszDosPathName = wszNtPathName.Substring(8);
+                            wszDosPathName = "\\\\" + wszNtPathName.Substring(8);
                         }
                         else
                         {
@@ -95,7 +110,7 @@ namespace BridaRex.Utils
             {
                 if (Environment.ExpandEnvironmentVariables("%WINDIR%").Length <= wszNtPathName.Length + 260)
                 {
-                    wszDosPathName = "\\" + wszNtPathName;
+                    wszDosPathName = Environment.ExpandEnvironmentVariables("%WINDIR%") + "\\" + wszNtPathName;
                 }
             }
             else
