@@ -118,7 +118,7 @@ namespace BridaRex.Tests.Toast
             for (int i = 0; i < 100 && queued == null; i++, Thread.Sleep(50))
             {
                 queued = pendings.GetPendingItem();
-                if (queued != null && !queued.Url.Contains("dh=queued+failure"))
+                if (queued != null && !queued.Url.Contains("exd=queued+failure"))
                 {
                     pendings.Remove(queued);
                     queued = null;
@@ -127,13 +127,13 @@ namespace BridaRex.Tests.Toast
 
             Assert.NotNull(queued);
             Assert.Contains("tid=UA-1000-9", queued.Url);
-            Assert.Contains("dh=queued+failure", queued.Url);
+            Assert.Contains("exd=queued+failure", queued.Url);
 
             ToastHost.Start(url);
             tracker.trackException("AnalyticsDefaultProperty", "good", false);
 
-            Assert.NotNull(Hit("dh=good"));
-            Assert.Equal(queued.Url, Hit("dh=queued+failure"));
+            Assert.NotNull(Hit("exd=good"));
+            Assert.Equal(queued.Url, Hit("exd=queued+failure"));
             for (int i = 0; i < 100 && pendings.GetPendingItem()?.Url == queued.Url; i++)
                 Thread.Sleep(50);
             Assert.NotEqual(queued.Url, pendings.GetPendingItem()?.Url);

@@ -325,9 +325,9 @@ namespace BridaRex.Utils
                 if (values != null)
                 {
                     values.Add("t", "social");
-                    values.Add("dh", action);
-                    values.Add("dp", network);
-                    values.Add("dt", target);
+                    values.Add("sa", action);
+                    values.Add("sn", network);
+                    values.Add("st", target);
                     postData(values);
                 }
             }
@@ -340,8 +340,8 @@ namespace BridaRex.Utils
             {
                 Hashtable values = baseValues(trackingID);
                 values.Add("t", "exception");
-                values.Add("dh", description);
-                values.Add("dp", (fatal ? "1" : "0"));
+                values.Add("exd", description);
+                values.Add("exf", (fatal ? "1" : "0"));
                 postData(values);
             }
         }
