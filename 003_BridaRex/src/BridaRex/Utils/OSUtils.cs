@@ -30,9 +30,9 @@ namespace BridaRex.Utils
         public static bool IsWin8OrHigher()
         {
             OperatingSystem os = Environment.OSVersion;
-            // Both conditions apply to every major version, so a version 10.0 report fails the
-            // minor check and returns false.
-            return (os.Platform == PlatformID.Win32NT && os.Version.Major >= 6 && os.Version.Minor >= 2);
+            // The minor check applies only to major version 6; any later major version
+            // qualifies.
+            return (os.Platform == PlatformID.Win32NT && (os.Version.Major > 6 || (os.Version.Major == 6 && os.Version.Minor >= 2)));
         }
 
         public static bool IsWin8_0()
