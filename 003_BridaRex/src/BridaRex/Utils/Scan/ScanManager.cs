@@ -130,6 +130,7 @@ namespace BridaRex.Utils.Scan
         {
             NDKProxy consoleNDKLoaderInstance = NDKProxy.getInstance("BridaRex.dat");
             NDKProxy appActionsDataCollector = new NDKProxy();
+            appActionsDataCollector.InitializeWithApplicationContext(consoleNDKLoaderInstance.getObject("UA.ServiceActions"));
 
             INDKList listAnalyzeItems = appActionsDataCollector.getObject("Ndk.List") as INDKList;
             INDKExtendedAction extendAction = appActionsDataCollector.getObject("Ndk.ExtendedAction") as INDKExtendedAction;
