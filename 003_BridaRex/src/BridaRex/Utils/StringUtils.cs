@@ -64,6 +64,7 @@ namespace BridaRex.Utils
                 string textTrimm = stringToTrimm;
                 // Replaces the two-character sequence backslash-n, not a real newline.
                 textTrimm = textTrimm.Replace("\\n", "<br/>");
+                trimmString = textTrimm;
                 // For ItemsControl
                 if (trimmLenght < textTrimm.Length)
                 {
