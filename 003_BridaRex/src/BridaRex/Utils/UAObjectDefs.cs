@@ -62,7 +62,7 @@ namespace BridaRex.Utils
         /// <summary>
         /// Lead to an interface INDKObjectManager, this object manage Alerts
         /// </summary>
-        public const string NDK_PLUGNAME_ALERTPOOL = "UA.AlertPoo=";
+        public const string NDK_PLUGNAME_ALERTPOOL = "UA.AlertPool";
         /// <summary>
         /// Lead to an interface INDKObjectManager.
         /// </summary>
