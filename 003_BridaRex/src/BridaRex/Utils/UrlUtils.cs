@@ -37,9 +37,8 @@ namespace BridaRex.Utils
 
                         int i = s + p.Length;
 
-                        // If e equals i the value is empty, and Substring(i) then takes the
-                        // remaining text instead.
-                        if (e > i)
+                        // If e equals i the value is empty, and Substring(i, 0) gives "".
+                        if (e >= i)
                         {
                             int l = e - i;
 
