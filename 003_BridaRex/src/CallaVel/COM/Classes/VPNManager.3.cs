@@ -105,15 +105,15 @@ namespace CallaVel.COM.Classes
             Logger.GetLogger().TraceMessage(Logger.VpnClientArea, Logger.LogLevel.DEBUG, "SetVPNRestartOnRegistry(): Enter");
             try
             {
-                var registryKey = Registry.Users.OpenSubKey(@".DEFAULT\Software\Example Vendor\Example VPN");
+                var registryKey = Registry.Users.OpenSubKey(@".DEFAULT\Software\Example Vendor\Example VPN", true);
                 if (registryKey == null)
                 {
                     registryKey = Registry.Users.CreateSubKey(@".DEFAULT\Software\Example Vendor\Example VPN", true, RegistryOptions.Volatile);
                 }
                 if (registryKey != null) 
                 {
-                    // OpenSubKey without the writable flag returns a read-only key, so SetValue on
-                    // an existing key throws and the catch logs it.
+                    // The existing key is opened writable, so SetValue works on it as well as on
+                    // a newly created key.
                     registryKey.SetValue("VPNRequireSystemRestart", 1, RegistryValueKind.DWord);
                 }
             }
