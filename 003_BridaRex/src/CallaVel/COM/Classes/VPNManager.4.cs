@@ -489,6 +489,22 @@ namespace CallaVel.COM.Classes
                                         else
                                         {
                                             resRet.Result = resRet.Result = (int)VPNReturnCodes.ERROR_CONNECTING_VPN;
+                                            if (IsTokenInvalid(connectionRes))
+                                            {
+                                                if (reentrancy)
+                                                {
+                                                    var res = await Relogin(token);
+
+                                                    if (res != null && res.Result == (int)VPNReturnCodes.ERROR_ALL_OK)
+                                                    {
+                                                        return await ActivateAsync(token, qListener, vOptions, false);
+                                                    }
+                                                }
+                                                else if (CurrentServiceVPNType > (int)CurrentServiceVPNApiTypes.None)
+                                                {
+                                                    resRet.Result = (int)VPNReturnCodes.ERROR_INVALID_DEVICE;
+                                                }
+                                            }
                                         }
                                     }
                                     else
