@@ -91,10 +91,9 @@ namespace CallaVel.COM.Classes
                                     , listCountries.Error
                                     , listCountries.RawResult);
                                 res.ResponseObject = listCountries;
-                                // A response whose Result is Error is cached and listed like a
-                                // success. Its VpnCountries is enumerated below, so it must not be
-                                // null in that case.
-                                if (listCountries.IsSuccess || (listCountries.Result == ResponseResult.Error))
+                                // Only a successful response is cached and listed. Its
+                                // VpnCountries is enumerated below.
+                                if (listCountries.IsSuccess)
                                 {
                                     cachedCountriesList = listCountries;
                                     // Keeping the old timestamp when serving from cache stops
