@@ -413,10 +413,10 @@ namespace CallaVel.COM.Classes
 
                 /// New notif of rechead notifs have percentage remaining
                 if (trafInfo.TrafficRemaining != 0 &&
-                    blaunchedNotifRemainingPercentTrafficConsumedTime)
+                    blaunchedNotifLimitExceedTrafficConsumedTime)
                 {
                     /// Data updated. Reset notification launched
-                    blaunchedNotifRemainingPercentTrafficConsumedTime = false;
+                    blaunchedNotifLimitExceedTrafficConsumedTime = false;
                     CfgStore.setValue(ConsoleConfigIds.CONFIG_IDS.CONFIG_TRAFFIC_EXCEEDED_NOTIFICATION_LAUNCHED, false);
                 }
 
