@@ -29,9 +29,9 @@ namespace CallaVel.COM.Classes
         public async Task<Boolean> HasInternetConnectionAsync(ConcurrentQueue<INDKListener> qListener, CancellationToken token)
         {
             Logger.GetLogger().TraceMessage("VPN_CLIENT_AREA", Logger.LogLevel.Debug, "HasInternetConnectionAsync() Enter");
-            // Starts as true, so a failed or cancelled call with no response reports that internet
-            // is available.
-            Boolean result = true;
+            // Starts as false, so a failed or cancelled call with no response reports that internet
+            // is not available.
+            Boolean result = false;
             try
             {
                 BaseApiResult resp = null;
