@@ -857,7 +857,17 @@ namespace CallaVel.COM.Classes
 
             // This is reset after the loop, even after an exception, so a later AddTaskImpl can
             // start a new drain.
-            processingTask = false;
+            lock (taskLock)
+            {
+                processingTask = false;
+            }
+
+            // A task enqueued after the loop saw an empty queue, but before the reset above, is
+            // drained here.
+            if (!queueTaskAsync.IsEmpty && !tokenSource.IsCancellationRequested)
+            {
+                ProcessQueue();
+            }
 
             Logger.GetLogger().TraceMessage("VPN_CLIENT_AREA", Logger.LogLevel.Info, "ProcessQueue(): Exit");
         }
