@@ -79,6 +79,10 @@ namespace VELROBEX
         /// </summary>
         public void LoginAsync(Object loginParams, INDKListener pListener)
         {
+            if (pListener == null)
+            {
+                throw new ArgumentException("Listener null or empty in LoginAsync", "pListener");
+            }
             try
             {
                 if (InitializeWebServerClient() == 0)
@@ -344,7 +348,7 @@ namespace VELROBEX
             return outputDataMap;
         }
         /// <summary>
-        /// An exception here is only logged, and the listener is not notified for it.
+        /// An exception here is logged and turned into an ERROR_GENERIC event for the listener.
         /// </summary>
         private async void RefreshTokenInternalAsync(INDKStringMap loginParams, INDKListener pListener)
         {
@@ -373,6 +377,11 @@ namespace VELROBEX
             catch (Exception e)
             {
                 Logger.GetLogger().TraceMessage("AUTHENTICATION", Logger.LogLevel.E_ERROR, "Error getting token. {0}", e.ToString());
+                INDKEvent evtData = getResultData((int)AuthorizationManager.ERRORS.ERROR_GENERIC, string.Format("Exception in async task: {0}", e.ToString()));
+                if (pListener != null)
+                {
+                    pListener.Notify(evtData);
+                }
             }
         }
         private INDKStringMap RefreshTokenInternal(INDKStringMap loginParams)
@@ -455,7 +464,7 @@ namespace VELROBEX
                 }
                 else
                 {
-                    Logger.GetLogger().TraceMessage("AUTHENTICATION", Logger.LogLevel.E_ERROR, "Invalid input data. Email {0} Pass{1}", refreshToken);
+                    Logger.GetLogger().TraceMessage("AUTHENTICATION", Logger.LogLevel.E_ERROR, "Invalid input data. RefreshToken:{0}", string.IsNullOrEmpty(refreshToken) ? "<empty>" : "<hidden>");
                     COMUtils.CallMethod(() => { outputDataMap.SetElement(AuthorizationManager.OUTPUT_MAP_KEY_ERROR, AuthorizationManager.ERRORS.ERROR_INVALID_DATA); }, false);
                     COMUtils.CallMethod(() => { outputDataMap.SetElement(AuthorizationManager.OUTPUT_MAP_KEY_ERROR_INFO, "The refresh token is invalid"); }, false);
                     GoogleTracker.trackEvent((GlobalDataModel.Instance.ProductInfoData.ProductProperties)["AnalyticsPASProperty"] as string, GoogleTracker.EVENT_CATEGORY_PAS_REFRESH, GoogleTracker.EVENT_ACTION_PAS_ERROR, GoogleTracker.EVENT_ACTION_PAS_REFRESH_INVALID_TOKEN);
