@@ -90,6 +90,15 @@ namespace VELROBEX
 
                 token.ThrowIfCancellationRequested();
 
+                if (startVpnResponse.ResponseObject.Result != ResultType.Success)
+                {
+                    return new ResultOperations
+                    {
+                        Status = OperationResult.OperationFailed,
+                        Result = (uint) startVpnResponse.ResponseObject.Result
+                    };
+                }
+
                 VpnNode node = startVpnResponse.ResponseObject.Data.VpnNode;
 
                 // Country falls back to "US" and city to an empty string when the node carries no
