@@ -362,7 +362,7 @@ namespace VELROBEX
                                         res.Result = (uint)VPNReturnCodes.VPNInternalError;
                                         // Same single retry rule as for the country lookup:
                                         // relogin and call again once with reentrancy false.
-                                        if (IsTokenInvalid(startVpnRes))
+                                        if (IsTokenInvalid(getCredentialsRes))
                                         {
                                             //Refresh and retry
                                             if (reentrancy)
@@ -401,11 +401,11 @@ namespace VELROBEX
                                 res.Result = (uint)VPNReturnCodes.CancelledByToken;
                                 res.ExtendedResult = "Task is cancelled by token source";
                             }
-                            else
+                            else if (res.Result == (uint)VPNReturnCodes.GeneralError)
                             {
-                                // Any earlier failure lands here as RegionNotSetted, overwriting
-                                // codes such as InvalidRegion, BlockedCountry or ForbiddenUser set
-                                // during the country lookup.
+                                // A general failure lands here as RegionNotSetted; specific codes
+                                // such as InvalidRegion, BlockedCountry or ForbiddenUser set
+                                // during the country lookup are kept.
                                 res.Result = (uint)VPNReturnCodes.RegionNotSetted;
                             }
                         }
