@@ -180,7 +180,7 @@ namespace VELROBEX
             }
 
 
-            Logger.GetLogger().TraceMessage(Constants.VPNCLIENT_CATEGORY, Logger.LogLevel.INFO, "GetOAuthToken() return '{0}'", oauthToken);
+            Logger.GetLogger().TraceMessage(Constants.VPNCLIENT_CATEGORY, Logger.LogLevel.INFO, "GetOAuthToken() return token present '{0}'", !string.IsNullOrEmpty(oauthToken));
 
             return oauthToken;
         }
@@ -208,7 +208,7 @@ namespace VELROBEX
             }
 
 
-            Logger.GetLogger().TraceMessage(Constants.VPNCLIENT_CATEGORY, Logger.LogLevel.INFO, "GetOAuthAlternatToken() return '{0}'", token);
+            Logger.GetLogger().TraceMessage(Constants.VPNCLIENT_CATEGORY, Logger.LogLevel.INFO, "GetOAuthAlternatToken() return token present '{0}'", !string.IsNullOrEmpty(token));
             return token;
         }
 
@@ -243,8 +243,8 @@ namespace VELROBEX
         public void UpdateTokens(object newToken, object newRefreshToken, object expirationUnixTime) 
         {
             Logger.GetLogger().TraceMessage(Constants.VPNCLIENT_CATEGORY, Logger.LogLevel.DEBUG, "UpdateTokens() Enter");
-            Logger.GetLogger().TraceMessage(Constants.VPNCLIENT_CATEGORY, Logger.LogLevel.INFO, "UpdateTokens() New token '{0}'", newToken);
-            Logger.GetLogger().TraceMessage(Constants.VPNCLIENT_CATEGORY, Logger.LogLevel.INFO, "UpdateTokens() New Alternate token '{0}'", newRefreshToken);
+            Logger.GetLogger().TraceMessage(Constants.VPNCLIENT_CATEGORY, Logger.LogLevel.INFO, "UpdateTokens() New token present '{0}'", !string.IsNullOrEmpty(newToken as string));
+            Logger.GetLogger().TraceMessage(Constants.VPNCLIENT_CATEGORY, Logger.LogLevel.INFO, "UpdateTokens() New Alternate token present '{0}'", !string.IsNullOrEmpty(newRefreshToken as string));
             Logger.GetLogger().TraceMessage(Constants.VPNCLIENT_CATEGORY, Logger.LogLevel.INFO, "UpdateTokens() Expiration date '{0}'", expirationUnixTime);
 
             PSCCGUIUtilsLib.ICCGUIConfig configObj;
