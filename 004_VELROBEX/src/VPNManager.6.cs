@@ -968,9 +968,9 @@ namespace VELROBEX
                                      "LoginIsRequiredWrapper(): Cache traffic info Result: <{0}>, Error: <{1}> ", response.Result.ToString(),
                                      response.Message);
 
-                            // The decision is made from cacheTrafInfo, not from response. When the
-                            // REST call succeeded, the cache may be older or null.
-                            result = IsTokenInvalid(cacheTrafInfo);
+                            // The decision is made from response, which is the REST answer when
+                            // there is one and the cached traffic info otherwise.
+                            result = IsTokenInvalid(response);
                         }
                     }
                     else
