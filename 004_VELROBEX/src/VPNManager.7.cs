@@ -617,7 +617,17 @@ namespace VELROBEX
             // This is reached on every path, because all exceptions in the loop are caught.
             // Otherwise processingTask would stay true, and no later AddTaskImpl would start a
             // drain.
-            processingTask = false;
+            lock (taskLock)
+            {
+                processingTask = false;
+            }
+
+            // A task enqueued after the loop saw an empty queue, but before the flag was cleared,
+            // was skipped by AddTaskImpl, so it is drained here.
+            if (!stopping && !queueTaskAsync.IsEmpty && (tokenSource != null && !tokenSource.IsCancellationRequested))
+            {
+                ProcessQueue();
+            }
 
             Logger.GetLogger().TraceMessage("VPN_CLIENT_AREA", Logger.LogLevel.DEBUG_LEVEL, "ProcessQueue(): Exit");
             return;
