@@ -41,14 +41,14 @@ namespace BridaRex.Behavior
         }
 
         /// <summary>
-        /// SelectionChanged also bubbles up from lists and combo boxes inside the tabs, so this
-        /// runs for those too. It acts only while this tab is the selected one.
+        /// SelectionChanged also bubbles up from lists and combo boxes inside the tabs; those
+        /// events are ignored. It acts only while this tab is the selected one.
         /// </summary>
         private void Tc_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             TabItem ta = AssociatedObject;
 
-            if (!string.IsNullOrEmpty(FocusControlName) && ta != null)
+            if (!string.IsNullOrEmpty(FocusControlName) && ta != null && e.OriginalSource == sender)
             {
                 bool isSelectedTab = false;
 
