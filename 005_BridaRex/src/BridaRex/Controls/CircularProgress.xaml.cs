@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -215,7 +216,9 @@ public partial class CircularProgress : System.Windows.Controls.UserControl
 			ExternalCirclePathGeometry.Figures = System.Windows.Media.PathFigureCollection.Parse(path);
 
 
-			string path1 = "M 0," + internalCicleRadius.ToString() + " A " + internalCicleRadius.ToString() + "," + internalCicleRadius.ToString() + " 0 1 1 " + (internalCicleRadius * 2).ToString() + "," + internalCicleRadius.ToString() + " A " + internalCicleRadius.ToString() + "," + internalCicleRadius.ToString() + " 0 1 1 0," + internalCicleRadius.ToString();
+			internalCicleRadius = Math.Max(0, internalCicleRadius);
+			string r1 = internalCicleRadius.ToString(CultureInfo.InvariantCulture);
+			string path1 = "M 0," + r1 + " A " + r1 + "," + r1 + " 0 1 1 " + (internalCicleRadius * 2).ToString(CultureInfo.InvariantCulture) + "," + r1 + " A " + r1 + "," + r1 + " 0 1 1 0," + r1;
 			InternalCirclePathGeometry.Figures = System.Windows.Media.PathFigureCollection.Parse(path1);
 
 			// The ball uses the same path string as the ring it is anchored to, so it circles on
