@@ -944,8 +944,8 @@ namespace BridaRex.Controls {
                     opacityDisabled = Convert.ToByte(GlobalDataModel.Instance.WhiteMarkData.Opacities[ColorDisabledOpacityId] * 255);
                 } catch (Exception exception) {
                     Logger.GetLogger().TraceMessage("CONFIG_AV", Logger.LogLevel.Critical, exception.ToString());
-                    Logger.GetLogger().TraceMessage("CONFIG_AV", Logger.LogLevel.Critical, "Error parsing value: " +
-                        GlobalDataModel.Instance.WhiteMarkData.Opacities[ColorNormalOpacityId].ToString());
+                    Logger.GetLogger().TraceMessage("CONFIG_AV", Logger.LogLevel.Critical, "Error parsing value for key: " +
+                        ColorNormalOpacityId);
                 }
             } else {
                 //Retrieve the opacity using the value directly
