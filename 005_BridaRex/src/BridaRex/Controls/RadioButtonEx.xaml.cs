@@ -843,7 +843,7 @@ namespace BridaRex.Controls
                 catch (Exception ex)
                 {
                     Logger.GetLogger().TraceMessage("CONFIG_AV", Logger.LogLevel.Critical, ex.ToString());
-                    Logger.GetLogger().TraceMessage("CONFIG_AV", Logger.LogLevel.Critical, "Error parsing value: " + GlobalDataModel.Instance.WhiteMarkData.Opacities[ColorNormalOpacityId].ToString());
+                    Logger.GetLogger().TraceMessage("CONFIG_AV", Logger.LogLevel.Critical, "Error parsing value: " + ColorNormalOpacityId);
                 }
             }
             else
