@@ -95,9 +95,17 @@ namespace BridaRex.Controls
             // OnApplyTemplate sets the position later.
             this.Checked += new RoutedEventHandler(ToggleButtonEx_Checked);
             this.Unchecked += new RoutedEventHandler(ToggleButtonEx_Unchecked);
+            this.Loaded += new RoutedEventHandler(ToggleButtonEx_Loaded);
+            this.Unloaded += new RoutedEventHandler(ToggleButtonEx_Unloaded);
         }
 
-        ~ToggleButtonEx()
+        void ToggleButtonEx_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (this.IsChecked == true)
+                AnimateCheck();
+        }
+
+        void ToggleButtonEx_Unloaded(object sender, RoutedEventArgs e)
         {
             if (this.Template != null)
             {
