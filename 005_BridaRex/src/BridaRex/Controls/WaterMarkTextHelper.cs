@@ -21,7 +21,7 @@ namespace BridaRex.Controls
 
         public static readonly DependencyProperty WatermarkTextProperty = DependencyProperty.RegisterAttached("WatermarkText", typeof(string), typeof(WaterMarkTextHelper), new UIPropertyMetadata(string.Empty));
         
-        public static bool GetWatermarkText(DependencyObject obj){return (bool)obj.GetValue(WatermarkTextProperty);}
+        public static string GetWatermarkText(DependencyObject obj){return (string)obj.GetValue(WatermarkTextProperty);}
         
         public static void SetWatermarkText(DependencyObject obj, string value){obj.SetValue(WatermarkTextProperty, value);}
 
@@ -31,7 +31,7 @@ namespace BridaRex.Controls
         /// </summary>
         public static readonly DependencyProperty InnerTextProperty = DependencyProperty.RegisterAttached("InnerText", typeof(string), typeof(WaterMarkTextHelper), new UIPropertyMetadata(string.Empty, onChangedInnerText));
         
-        public static bool GetInnerText(DependencyObject obj){return (bool)obj.GetValue(WatermarkTextProperty);}
+        public static string GetInnerText(DependencyObject obj){return (string)obj.GetValue(InnerTextProperty);}
         
         public static void SetInnerText(DependencyObject obj, string value){obj.SetValue(InnerTextProperty, value);}
 
