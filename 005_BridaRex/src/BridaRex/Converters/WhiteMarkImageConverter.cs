@@ -43,6 +43,7 @@ namespace BridaRex.Converters
                         }
                         else
                         {
+                            memoryStream.Seek(0, SeekOrigin.Begin);
                             imageSource = BitmapFrame.Create(memoryStream);
                         }
 
