@@ -216,7 +216,7 @@ namespace BridaRex.Models {
                                         string name = stringsReader.GetAttribute("name");
                                         string type = stringsReader.GetAttribute("type");
                                         string value = stringsReader.GetAttribute("value");
-                                        tempStrings.Add(name, value);
+                                        tempStrings[name] = value;
                                     } while (stringsReader.ReadToNextSibling("property"));
                                 }
                                 foreach (var item in tempStringsDefault) {
