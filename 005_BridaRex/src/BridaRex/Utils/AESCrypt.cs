@@ -102,7 +102,7 @@ namespace BridaRex.Utils
                 }
                 catch (Exception)
                 {
-
+                    throw;
                 }
             }
         }
@@ -137,7 +137,7 @@ namespace BridaRex.Utils
                 }
                 catch (Exception)
                 {
-
+                    throw;
                 }
             }
         }
