@@ -77,11 +77,11 @@ namespace BridaRex.Utils
 
         public bool StartMonitoringEvent()
         {
-            if (m_thread == null)
+            if (m_thread == null || !m_thread.IsAlive)
             {
                 try
                 {
-                    if (m_thread == null)
+                    if (m_thread == null || !m_thread.IsAlive)
                         m_thread = new Thread(new ParameterizedThreadStart(CheckEventThread));
                     if (closeWaitHandle == null) closeWaitHandle = new EventWaitHandle(false, EventResetMode.ManualReset);
                     else closeWaitHandle.Reset();
@@ -150,6 +150,7 @@ namespace BridaRex.Utils
             {
                 if (disposing)
                 {
+                    StopMonitoringEvent();
                     if (eventWaitHandle != null) eventWaitHandle.Dispose();
                     if (closeWaitHandle != null) closeWaitHandle.Dispose();
                 }
