@@ -75,8 +75,10 @@ namespace ConsoleCommonWpfLib.Utils
             {
                 // With no callback the login and token update still happen and the result is
                 // dropped.
+                if (e.Error != null)
+                    Logger.GetLogger().TraceMessage("VPN_UTILS", Logger.LogLevel.Error, "doLoginAsync() -> Login failed: {0}", e.Error.Message);
                 if (callback != null)
-                    callback((INDKStringMap)e.Result);
+                    callback(e.Error == null ? (INDKStringMap)e.Result : null);
             };
             worker.RunWorkerAsync();
         }
