@@ -81,7 +81,7 @@ namespace Hydra.Sdk.Vpn.HydraExecutable
 
         private string GetFileHash(string path)
         {
-            using (var stream = File.Open(path, FileMode.Open))
+            using (var stream = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
             {
                 return StreamHashCalculator.Calculate(stream);
             }
