@@ -70,6 +70,8 @@ namespace Hydra.Sdk.Vpn.Service
                 };
 
                 hydraProcess = Process.Start(startInfo);
+                hydraProcess.BeginOutputReadLine();
+                hydraProcess.BeginErrorReadLine();
 
                 return new ConnectionInfo();
             }
@@ -129,11 +131,6 @@ namespace Hydra.Sdk.Vpn.Service
                     case "exiting":
                         HydraLogger.Trace("Hydra VPN disconnected");
                         await Disconnect();
-                        Disconnected?.Invoke(this, new VpnDisconnectedEventArgs(new VpnError
-                        {
-                            Category = VpnErrorCategory.Generic,
-                            Code = 0
-                        }));
                         break;
                     default:
                         throw new ArgumentOutOfRangeException("State", args.State);
