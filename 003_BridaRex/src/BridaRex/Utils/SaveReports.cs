@@ -153,9 +153,9 @@ namespace BridaRex.Utils
 					line.Append(',');
 				}
 
-				// Drops the trailing comma. An empty row instead removes the previous line's last
-				// newline character.
-				line.Remove(line.Length - 1, 1);
+				// Drops the trailing comma; an empty row has none.
+				if (rowValues.Count > 0)
+					line.Remove(line.Length - 1, 1);
 				line.AppendLine();
 			}
 
