@@ -13,8 +13,8 @@ namespace BridaRex.Utils
             public int hr;
             public object returnValue;
             /// <summary>
-            /// One frame per instance, so each instance should be started once; Continue is never
-            /// reset.
+            /// One frame per instance; Start sets Continue again, so an instance can be started
+            /// more than once.
             /// </summary>
             DispatcherFrame frame = new DispatcherFrame();
             public int Start()
@@ -25,6 +25,7 @@ namespace BridaRex.Utils
                     backgroundWorker.DoWork += W_DoWork;
                     backgroundWorker.WorkerSupportsCancellation = true;
                     backgroundWorker.RunWorkerCompleted += W_RunWorkerCompleted;
+                    frame.Continue = true;
                     backgroundWorker.RunWorkerAsync();
 
                     // Do not continue until the background worker has done its work.  
@@ -76,6 +77,7 @@ namespace BridaRex.Utils
                     backgroundWorker.DoWork += W_DoWork;
                     backgroundWorker.WorkerSupportsCancellation = true;
                     backgroundWorker.RunWorkerCompleted += W_RunWorkerCompleted;
+                    frame.Continue = true;
                     backgroundWorker.RunWorkerAsync();
 
                     // Do not continue until the background worker has done its work.  
