@@ -62,6 +62,7 @@ namespace BridaRex.Utils
                 
                 string normalizedString = stringToTrimm;
                 normalizedString = normalizedString.Replace("\\n", "<br/>");
+                result = normalizedString;
 
                 if (trimmLenght < normalizedString.Length)
                 {
