@@ -103,9 +103,8 @@ namespace BridaRex.ViewModel.Alerts
             if (action != null)
             {
                 INDKStringMap alertData = null;
-                // The folder link always uses the first alert in the list, whichever alert is
-                // current.
-                int result = COMUtils.CallMethod(() => alertData = DataModel.LocalData.ListAlerts.GetAt(0) as INDKStringMap, false);
+                // The folder link uses the alert currently shown; CurrentIndex is one-based.
+                int result = COMUtils.CallMethod(() => alertData = DataModel.LocalData.ListAlerts.GetAt(DataModel.LocalData.CurrentIndex - 1) as INDKStringMap, false);
 
                 if (COMUtils.SUCCEEDED(result))
                 {
