@@ -182,11 +182,11 @@ namespace VELROBEX
 				// or less remains.
 				double trafficDecimal = (100 - Math.Min(100, GetTrafficPercentForNotify())) / 100d;
 
-				// Once traffic is available again after a limit hit, clear the percent flag and
-				// the persisted "limit exceeded" setting so later notices can fire.
-				if (trafInfo.TrafficRemaining != 0 && blaunchedNotifRemainingPercentTrafficConsumedTime == true)
+				// Once traffic is available again after a limit hit, clear the "limit exceeded"
+				// flag and its persisted setting so later notices can fire.
+				if (trafInfo.TrafficRemaining != 0 && blaunchedNotifLimitExceedTrafficConsumedTime == true)
 				{
-					blaunchedNotifRemainingPercentTrafficConsumedTime = false;
+					blaunchedNotifLimitExceedTrafficConsumedTime = false;
 					CfgStore.setValue(ConsoleConfigIds.CONFIG_IDS.CONFIG_NOTIFY_LIMIT_TRAFFIC_EXCEDED, false);
 				}
 
