@@ -73,16 +73,15 @@ namespace BridaRex.Utils
         Thread m_thread = null;
 
         /// <summary>
-        /// The thread is created once and m_thread is never cleared. After the single wait has
-        /// ended, this returns false without starting again.
+        /// A thread whose wait has ended is replaced by a new one, so monitoring can start again.
         /// </summary>
         public bool StartMonitoringEvent()
         {
-            if (m_thread == null)
+            if (m_thread == null || !m_thread.IsAlive)
             {
                 try
                 {
-                    if (m_thread == null)
+                    if (m_thread == null || !m_thread.IsAlive)
                         m_thread = new Thread(CheckEventThread);
                     // Reset clears a Set left by an earlier StopMonitoringEvent, so the new wait
                     // does not end at once.
