@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.IO;
 using System.Security.AccessControl;
+using System.Security.Principal;
 
 namespace BridaRex.Utils
 {
@@ -12,9 +13,9 @@ namespace BridaRex.Utils
     public class FileUtils
     {
         /// <summary>
-        /// Returns true only when the folder's access control list can be read. Any exception other
-        /// than UnauthorizedAccessException, for example a missing folder, propagates to the
-        /// caller.
+        /// Returns true only when the folder's access control list grants the current user write
+        /// access and denies it nowhere. Any exception other than UnauthorizedAccessException, for
+        /// example a missing folder, propagates to the caller.
         /// </summary>
         public static bool hasWriteAccessToFolder(string folderPath)
         {
@@ -23,7 +24,22 @@ namespace BridaRex.Utils
                 // Attempt to get a list of security permissions from the folder. 
                 // This will raise an exception if the path is read only or do not have access to view the permissions. 
                 System.Security.AccessControl.DirectorySecurity ds = Directory.GetAccessControl(folderPath);
-                return true;
+                var rules = ds.GetAccessRules(true, true, typeof(SecurityIdentifier));
+                var identity = WindowsIdentity.GetCurrent();
+                bool allowed = false, denied = false;
+                foreach (FileSystemAccessRule rule in rules)
+                {
+                    var sid = rule.IdentityReference as SecurityIdentifier;
+                    if (sid == null || (!sid.Equals(identity.User) && (identity.Groups == null || !identity.Groups.Contains(sid))))
+                        continue;
+                    if ((rule.FileSystemRights & FileSystemRights.WriteData) == 0)
+                        continue;
+                    if (rule.AccessControlType == AccessControlType.Deny)
+                        denied = true;
+                    else
+                        allowed = true;
+                }
+                return allowed && !denied;
             }
             catch (UnauthorizedAccessException)
             {
