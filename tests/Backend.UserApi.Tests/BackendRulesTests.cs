@@ -91,6 +91,16 @@ public class BackendRulesTests
         Assert.Equal(HttpStatusCode.BadGateway, response.Metadata.StatusCode);
         Assert.Equal(body, response.Metadata.RawError);
         Assert.Equal(0, response.Rx);
+        Assert.Null(Map(new ProvideResponseMapper(), HttpStatusCode.BadGateway, body).HydraRoutesJson);
+    }
+
+    [Fact]
+    public void ConfigPairsQuotedStringsAndSkipsATrailingOne()
+    {
+        var response = Map(new ConfigResponseMapper(), HttpStatusCode.OK, "{\"backend_url\":\"x\",\"retries\":3}");
+
+        Assert.Equal("\"x\"", response.Config["\"backend_url\""]);
+        Assert.Single(response.Config);
     }
 
     [Fact]

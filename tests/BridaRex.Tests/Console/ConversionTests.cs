@@ -20,6 +20,21 @@ namespace BridaRex.Tests.Console
         {
             Assert.Equal("<span trimValue=\"10\">abc</span>", StringUtils.Trimming("abc", 10));
             Assert.Equal("ab<br/>...", StringUtils.Trimming("ab\\ncdef", 7, false));
+            Assert.Equal("a<br/>b", StringUtils.Trimming("a\\nb", 7, false));
+        }
+
+        [Fact]
+        public void CsvReportWritesEachRowAndAnEmptyRowAsAnEmptyLine()
+        {
+            string path = System.IO.Path.GetTempFileName();
+            var report = new SaveReports { SaveType = SaveReports.SaveFormat.CSV };
+            report.Rows.Add(new System.Collections.Generic.List<string>());
+            report.Rows.Add(new System.Collections.Generic.List<string> { "a", "b" });
+
+            report.saveToFile(path);
+
+            Assert.Equal(Environment.NewLine + "a,b" + Environment.NewLine, System.IO.File.ReadAllText(path));
+            System.IO.File.Delete(path);
         }
 
         [Theory]

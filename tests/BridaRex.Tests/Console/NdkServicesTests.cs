@@ -38,16 +38,17 @@ namespace BridaRex.Tests.Console
         }
 
         [Fact]
-        public void ParserPutsTheCallbackBeforeTheNotificationData()
+        public void ParserPutsTheCallbackBeforeTheNotificationDataAndGivesPathsInDosForm()
         {
             ScreenHost.Start();
             var data = new NDKStringMap();
             data.SetElement("Threat", "from data");
             data.SetElement("Name", "from data");
+            data.SetElement("Path", @"\??\UNC\srv\share\f.txt");
             var parser = new ParserParamsUtils(data);
             parser.NotifCallback += (string param, out string result) => result = param == "Name" ? "from callback" : null;
 
-            Assert.Equal("from callback, from data, from callback", parser.start_parser("{Name}, {Threat}, {Name}"));
+            Assert.Equal(@"from callback, from data, from callback, \\srv\share\f.txt", parser.start_parser("{Name}, {Threat}, {Name}, {Path}"));
         }
 
         [Fact]

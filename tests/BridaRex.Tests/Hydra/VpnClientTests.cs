@@ -145,7 +145,10 @@ namespace BridaRex.Tests.Hydra
             File.SetLastWriteTimeUtc(engine, written);
             File.WriteAllText(driver, "changed");
 
-            await client.Connect(Parameters());
+            using (File.Open(engine, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                Assert.NotNull(await client.Connect(Parameters()));
+            }
 
             Assert.Equal(written, File.GetLastWriteTimeUtc(engine));
             Assert.Equal(0, new FileInfo(driver).Length);
