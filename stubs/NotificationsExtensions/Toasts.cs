@@ -1,6 +1,6 @@
 // Stands in for the NotificationsExtensions library (toast content builder, not served here): the toast
 // parts ToastManager sets, written out by GetContent() as the Windows toast XML schema. The library's
-// enums that the program compiles itself (003_BridaRex/src/NotificationsExtensions) are not repeated.
+// enums that the program compiles itself (NotificationsExtensions/) are not repeated.
 using System.Collections.Generic;
 using System.Xml.Linq;
 using NotificationsExtensions.Toasts;
