@@ -327,7 +327,7 @@ namespace BridaRex.Controls
                 item.Name = "HTMLTextBlock_" + i.ToString();
                 // Passing true makes the handler run even when the press has already been marked
                 // handled.
-                item.AddHandler(TextBlock.MouseLeftButtonDownEvent, new MouseButtonEventHandler(sdr_timeLine_MouseLeftButtonDown), true);
+                item.AddHandler(TextBlock.MouseLeftButtonDownEvent, new MouseButtonEventHandler(Link_MouseLeftButtonDown), true);
 
                 item.Click += Link_Click;
                 i++;
@@ -347,7 +347,7 @@ namespace BridaRex.Controls
             }
         }
 
-        private void sdr_timeLine_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        private void Link_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             // A link press is re-raised from this control as MouseLeftButtonUp, with the link as
             // Source and timestamp 0. Listeners on this control therefore see link presses.

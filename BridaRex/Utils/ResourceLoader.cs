@@ -155,12 +155,12 @@ namespace BridaRex.Utils
                         // read as raw resource bytes; on failure the loop moves on to the next
                         // type.
                         System.Drawing.Bitmap bitmap = System.Drawing.Image.FromHbitmap(NativeMethods.LoadBitmapW(hmodDll, resInt));
-                        var psa = new MemoryStream();
+                        var bitmapStream = new MemoryStream();
 
-                        bitmap.Save(psa, ImageFormat.Bmp);
+                        bitmap.Save(bitmapStream, ImageFormat.Bmp);
                         // Rewound so readers start at the beginning of the encoded image.
-                        psa.Position = 0;
-                        return psa;
+                        bitmapStream.Position = 0;
+                        return bitmapStream;
                     }
                     catch (Exception)
                     {

@@ -351,9 +351,9 @@ namespace BridaRex.Models.Home.Panels
                             // Every item shares the single view model from the locator. The data
                             // message is sent just before each action wrapper is created, so the
                             // view model receives the item it is paired with.
-                            NotifGenericAdiagViewModel mvml = locator.NotifGenericAdiagVM;
-                            Messenger.Default.Send(new NotificationsDataMessage(mvml) { Data = newAdiagItem });
-                            listItems.Add(new NotifGenericActions(mvml));
+                            NotifGenericAdiagViewModel adiagViewModel = locator.NotifGenericAdiagVM;
+                            Messenger.Default.Send(new NotificationsDataMessage(adiagViewModel) { Data = newAdiagItem });
+                            listItems.Add(new NotifGenericActions(adiagViewModel));
                         }
                     }
                 }
