@@ -34,17 +34,11 @@ namespace VELROBEX
     /// <summary>
     /// interface implementation of COM class VPNManager
     /// </summary>
-    //<JALSAREL-5800-JRQV Begins>
     public partial class VPNManager : IVPNManager, IUAService
-    //<JALSAREL-5800-JRQV Ends>
     {
 
-        //<JALSAREL-5247-WQVA Begins>
-        //<JALSAREL-5800-JRQV Begins>
         private async Task UpdateKillSwitchStatus()
-        //<JALSAREL-5800-JRQV Ends>
         {
-            //<JALSAREL-5800-JRQV Begins>
             lock (syncReqUpdateKillSwitchStatus)
             {
                 // Runs under a lock so only one status check and enable or disable sequence is in
@@ -117,18 +111,12 @@ namespace VELROBEX
                     Logger.GetLogger().TraceMessage("VPN_CLIENT_AREA", Logger.LogLevel.ERROR, "UpdateKillSwitchStatus() : Exception:  {0}", e.ToString());
                 }
             }
-            //<JALSAREL-5800-JRQV Ends>
         }
-        //<JALSAREL-5247-WQVA Ends>
 
-        //<JALSAREL-5800-JRQV Begins>
         public async Task<UnifiedSDK.Core.RPC.Vpn.LoginResponse> Login(UnifiedSDK.Core.RPC.Vpn.LoginRequest loginRequest)
-        //<JALSAREL-5800-JRQV Ends>
         {
-            //<JALSAREL-5800-JRQV Begins>
             var response = await SDKUnifiedCall<UnifiedSDK.Core.RPC.Vpn.LoginResponse, UnifiedSDK.Core.RPC.Vpn.LoginRequest>
                 (async (_vpnParams) => await UnifiedSdkObject.LoginAsync(loginRequest).ConfigureAwait(false), "Login", GetSafeToken(), loginRequest);
-            //<JALSAREL-5800-JRQV Ends>
             return response;
         }
     }

@@ -131,7 +131,7 @@ namespace CallaVel.COM.Classes
 
                                 // A service type above 1 is what this code treats as Pro.
                                 bool bIsPro = (CurrentServiceVPNType > 1);
-                                /// (Ticket #3686) - If unlimited response is false but client can be PRO,
+                                /// If unlimited response is false but client can be PRO,
                                 /// check if start time is > 1hr, and if it is, then interprets
                                 /// the traffic information is unlimited
                                 if (!trafInfo.IsUnlimited && (timestampIamPro != 0) && bIsPro)
