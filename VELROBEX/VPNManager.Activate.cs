@@ -344,7 +344,7 @@ namespace VELROBEX
                                     }
                                     else
                                     {
-                                        res.Result = res.Result = (uint)VPNReturnCodes.VPNInternalError; ;
+                                        res.Result = (uint)VPNReturnCodes.VPNInternalError;
                                     }
                                 }
                                 else

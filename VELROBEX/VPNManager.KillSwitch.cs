@@ -115,9 +115,8 @@ namespace VELROBEX
 
         public async Task<UnifiedSDK.Core.RPC.Vpn.LoginResponse> Login(UnifiedSDK.Core.RPC.Vpn.LoginRequest loginRequest)
         {
-            var response = await SDKUnifiedCall<UnifiedSDK.Core.RPC.Vpn.LoginResponse, UnifiedSDK.Core.RPC.Vpn.LoginRequest>
+            return await SDKUnifiedCall<UnifiedSDK.Core.RPC.Vpn.LoginResponse, UnifiedSDK.Core.RPC.Vpn.LoginRequest>
                 (async (_vpnParams) => await UnifiedSdkObject.LoginAsync(loginRequest).ConfigureAwait(false), "Login", GetSafeToken(), loginRequest);
-            return response;
         }
     }
 

@@ -234,7 +234,7 @@ namespace VELROBEX
                                     // The timestamp is saved only after a fresh fetch. Otherwise
                                     // cache hits would keep extending the cache lifetime
                                     // indefinitely.
-                                    prevTimestampCheckTypeTraffic = (long)TimeUtils.DateTimeToUnixTimestamp(DateTime.Now);
+                                    prevTimestampCheckTypeTraffic = TimeUtils.DateTimeToUnixTimestamp(DateTime.Now);
                                 }
 
                                 // Negative remaining or used values are clamped to zero before

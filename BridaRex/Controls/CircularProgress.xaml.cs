@@ -40,7 +40,7 @@ public partial class CircularProgress : System.Windows.Controls.UserControl
 	/// </summary>
 	public static readonly DependencyProperty ModeTypeProperty = DependencyProperty.Register("ModeType", typeof(ModeTypes), typeof(CircularProgress), new PropertyMetadata(ModeTypes.INDETERMINATE, OnCriticalPropertiesChanged));
 
-	public static readonly DependencyProperty ProgressPercentProperty = DependencyProperty.Register("ProgressPercent", typeof(double), typeof(CircularProgress), new PropertyMetadata(Convert.ToDouble(0), OnCriticalPropertiesChanged));
+	public static readonly DependencyProperty ProgressPercentProperty = DependencyProperty.Register("ProgressPercent", typeof(double), typeof(CircularProgress), new PropertyMetadata(0d, OnCriticalPropertiesChanged));
 
 	/// <summary>
 	/// ProgressAngle, ProgressAngleIsLarge, ProgressEndPoint, ProgresStartPoint and ProgresSize are
@@ -93,7 +93,7 @@ public partial class CircularProgress : System.Windows.Controls.UserControl
 
 	public static readonly DependencyProperty BallVisibilityProperty = DependencyProperty.Register("BallVisibility", typeof(Visibility), typeof(CircularProgress), new PropertyMetadata(Visibility.Visible, OnCriticalPropertiesChanged));
 
-	public static readonly DependencyProperty BallSizeProperty = DependencyProperty.Register("BallSize", typeof(double), typeof(CircularProgress), new PropertyMetadata(Convert.ToDouble(10), OnCriticalPropertiesChanged));
+	public static readonly DependencyProperty BallSizeProperty = DependencyProperty.Register("BallSize", typeof(double), typeof(CircularProgress), new PropertyMetadata(10d, OnCriticalPropertiesChanged));
 
 	public static readonly DependencyProperty BallColorProperty = DependencyProperty.Register("BallColor", typeof(System.Windows.Media.Brush), typeof(CircularProgress), new PropertyMetadata(Brushes.Green, OnCriticalPropertiesChanged));
 

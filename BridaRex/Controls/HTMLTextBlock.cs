@@ -67,7 +67,7 @@ namespace BridaRex.Controls
             }
             catch (Exception ex) 
             {
-                BridaRex.Utils.Logger.GetLogger().TraceMessage("GENERIC_AREA", BridaRex.Utils.Logger.LogLevel.Error, "Error on HtmlToXamlConverter_OnHTMLAttributeTranslating function. Error: {0}", ex.Message.ToString());
+                BridaRex.Utils.Logger.GetLogger().TraceMessage("GENERIC_AREA", BridaRex.Utils.Logger.LogLevel.Error, "Error on HtmlToXamlConverter_OnHTMLAttributeTranslating function. Error: {0}", ex.Message);
             }           
 
             return value;

@@ -1059,7 +1059,7 @@ namespace BridaRex.Controls {
                             InternalImageStatusNormal = new SolidColorBrush(Color.FromArgb(0, 0, 0, 0));
                         } catch (Exception exception) {
                             Logger.GetLogger().TraceMessage("CONTROLS_AREA", Logger.LogLevel.Error,
-                                "Error loading image. id {0}. Exception {1}", ImageStatusNormalId, exception.Message.ToString());
+                                "Error loading image. id {0}. Exception {1}", ImageStatusNormalId, exception.Message);
                         }
                     }
                 }

@@ -30,7 +30,7 @@ namespace BridaRex.Converters
             }
             catch (Exception e)
             {
-                Logger.GetLogger().TraceMessage("CONVERTERS_AREA", Logger.LogLevel.Error, "Error converting to svg. {0}", e.Message.ToString());
+                Logger.GetLogger().TraceMessage("CONVERTERS_AREA", Logger.LogLevel.Error, "Error converting to svg. {0}", e.Message);
             }
             return null;
         }

@@ -56,7 +56,7 @@ namespace BridaRex.Converters
                 }
                 catch(Exception e)
                 {
-                    Logger.GetLogger().TraceMessage("CONVERTERS_AREA", Logger.LogLevel.Error, "Error converting to image whitemark file. Error {0}", e.Message.ToString());
+                    Logger.GetLogger().TraceMessage("CONVERTERS_AREA", Logger.LogLevel.Error, "Error converting to image whitemark file. Error {0}", e.Message);
                 }
             }
 

@@ -27,7 +27,7 @@ namespace BridaRex.Converters
                 }
                 catch(Exception e)
                 {
-                    Logger.GetLogger().TraceMessage("CONVERTERS_AREA", Logger.LogLevel.Error, "Error converting whitemark brush to color. Error {0}", e.Message.ToString());
+                    Logger.GetLogger().TraceMessage("CONVERTERS_AREA", Logger.LogLevel.Error, "Error converting whitemark brush to color. Error {0}", e.Message);
                 }
             }
 

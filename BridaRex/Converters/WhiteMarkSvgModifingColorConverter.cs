@@ -26,7 +26,7 @@ namespace BridaRex.Converters
 
                         if (pathImage != null)
                         {
-                            object color = (object)values[1];
+                            object color = values[1];
 
                             object svgVV;
                             // The value is appended to the images folder path as is, so it must be
@@ -45,7 +45,7 @@ namespace BridaRex.Converters
                     }
                     catch (Exception e)
                     {
-                        Logger.GetLogger().TraceMessage("CONVERTERS_AREA", Logger.LogLevel.Error, "Error converting to svg. {0}", e.Message.ToString());
+                        Logger.GetLogger().TraceMessage("CONVERTERS_AREA", Logger.LogLevel.Error, "Error converting to svg. {0}", e.Message);
                     }
                 }
     

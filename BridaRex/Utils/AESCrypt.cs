@@ -58,8 +58,7 @@ namespace BridaRex.Utils
                     var fsSource = new FileStream(filePath, FileMode.Open, FileAccess.Read);
                     if (IsEncrypted(fsSource))
                     {
-                        var csRet = new ReturnableCryptoStream(fsSource, transform, CryptoStreamMode.Read, aes);
-                        return csRet;
+                        return new ReturnableCryptoStream(fsSource, transform, CryptoStreamMode.Read, aes);
                     }
                     else return fsSource;
                 }

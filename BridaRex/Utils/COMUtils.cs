@@ -94,7 +94,7 @@ namespace BridaRex.Utils
             {
                 Logger.GetLogger().TraceMessage("GENERIC_AREA", Logger.LogLevel.Error,
                                                 "Error getting instance from progid '{0}'. Exception {1}",
-                                                progId, ex.Message.ToString());
+                                                progId, ex.Message);
             }
 
             return objectInstance;

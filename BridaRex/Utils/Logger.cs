@@ -156,8 +156,7 @@ namespace BridaRex.Utils
 		{
 			if (_log == null)
 			{
-				Logger result = (_log = new Logger());
-				return result;
+				return _log = new Logger();
 			}
 			return _log;
 		}
@@ -195,7 +194,7 @@ namespace BridaRex.Utils
 					// an empty value.
 					COMUtils.CallMethod(delegate
 					{
-						val = ((object)mapData.GetElementAt(i)).ToString();
+						val = mapData.GetElementAt(i).ToString();
 					}, false);
 					string t = null;
 					COMUtils.CallMethod(delegate

@@ -107,7 +107,7 @@ namespace BridaRex.Utils
             {
                 Logger.GetLogger().TraceMessage(Logger.LOGGER_AREAS.NDK_OBJECT_AREA, Logger.LogLevel.Critical,
                     "{0} couldn't load NDK successfully due to the following reason: {1}",
-                Assembly.GetExecutingAssembly().GetName().Name, ex.Message.ToString());
+                Assembly.GetExecutingAssembly().GetName().Name, ex.Message);
             }
             return mInitialized;
         }

@@ -95,7 +95,7 @@ namespace BridaRex.Utils
             }
             catch (Exception ex) 
             {
-                Logger.GetLogger().TraceMessage(Logger.LOGGER_AREAS.GENERIC_AREA, Logger.LogLevel.Error, "Error cloning results: " + ex.Message.ToString());
+                Logger.GetLogger().TraceMessage(Logger.LOGGER_AREAS.GENERIC_AREA, Logger.LogLevel.Error, "Error cloning results: " + ex.Message);
             }
             return cloned;
         }

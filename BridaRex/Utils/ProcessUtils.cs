@@ -80,7 +80,7 @@ namespace BridaRex.Utils
                 // -1 matches ExitCodes.PROCESS_EXIT_CODE_ERROR. A cancelled elevation prompt also
                 // ends up here.
                 iExitCode = -1;
-                Logger.GetLogger().TraceMessage("GENERIC_AREA", Logger.LogLevel.Critical, "Cannot start process. Error {0}", e.Message.ToString());
+                Logger.GetLogger().TraceMessage("GENERIC_AREA", Logger.LogLevel.Critical, "Cannot start process. Error {0}", e.Message);
             }
 
             // The non-short-circuit & is safe here because both operands are plain bools and p is

@@ -64,7 +64,7 @@ namespace BridaRex.Converters
                 }
                 catch (Exception e)
                 {
-                    Logger.GetLogger().TraceMessage(Logger.CONVERTERS_AREA, Logger.LogLevel.Error, "Error converting to image whitemark file. Error {0}", e.Message.ToString());
+                    Logger.GetLogger().TraceMessage(Logger.CONVERTERS_AREA, Logger.LogLevel.Error, "Error converting to image whitemark file. Error {0}", e.Message);
                 }
             }
             return result;
@@ -105,7 +105,7 @@ namespace BridaRex.Converters
                 }
                 catch (Exception e)
                 {
-                    Logger.GetLogger().TraceMessage(Logger.CONVERTERS_AREA, Logger.LogLevel.Error, "Error converting whitemark brush to color. Error {0}", e.Message.ToString());
+                    Logger.GetLogger().TraceMessage(Logger.CONVERTERS_AREA, Logger.LogLevel.Error, "Error converting whitemark brush to color. Error {0}", e.Message);
                 }
             }
             // Color.ToString yields "#AARRGGBB"; for example, opaque red is "#FFFF0000".
@@ -148,7 +148,7 @@ namespace BridaRex.Converters
                 }
                 catch (Exception e)
                 {
-                    Logger.GetLogger().TraceMessage(Logger.CONVERTERS_AREA, Logger.LogLevel.Error, "Error converting whitemark brush to color. Error {0}", e.Message.ToString());
+                    Logger.GetLogger().TraceMessage(Logger.CONVERTERS_AREA, Logger.LogLevel.Error, "Error converting whitemark brush to color. Error {0}", e.Message);
                 }
             }
             return result;
@@ -192,7 +192,7 @@ namespace BridaRex.Converters
                 }
                 catch (Exception e)
                 {
-                    Logger.GetLogger().TraceMessage(Logger.CONVERTERS_AREA, Logger.LogLevel.Error, "Error converting to image whitemark file. Error {0}", e.Message.ToString());
+                    Logger.GetLogger().TraceMessage(Logger.CONVERTERS_AREA, Logger.LogLevel.Error, "Error converting to image whitemark file. Error {0}", e.Message);
                 }
             }
             return result;

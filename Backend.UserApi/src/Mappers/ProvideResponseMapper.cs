@@ -32,8 +32,6 @@ internal sealed class ProvideResponseMapper : ResponseMapper<ProvideResponse>
             JObject routes = tmp["hydra_routes"];
             response.HydraRoutesJson = routes?.ToString(Formatting.None);
         }
-        
-        _ = response.DeserializingSucceeded;
 
         return response;
     }

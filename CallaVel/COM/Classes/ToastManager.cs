@@ -161,7 +161,7 @@ namespace CallaVel.COM.Classes
             }
             catch (Exception e)
             {
-                Logger.GetLogger().TraceMessage("GENERIC_AREA", Logger.LogLevel.DEBUG, "RegisterCOMServer(): Cannot register component to registry. Error {0}", e.Message.ToString());
+                Logger.GetLogger().TraceMessage("GENERIC_AREA", Logger.LogLevel.DEBUG, "RegisterCOMServer(): Cannot register component to registry. Error {0}", e.Message);
             }
         }
 
@@ -177,7 +177,7 @@ namespace CallaVel.COM.Classes
             }
             catch (Exception e)
             {
-                Logger.GetLogger().TraceMessage("GENERIC_AREA", Logger.LogLevel.DEBUG, "UnregisterCOMServer(): Cannot register component to registry. Error {0}", e.Message.ToString());
+                Logger.GetLogger().TraceMessage("GENERIC_AREA", Logger.LogLevel.DEBUG, "UnregisterCOMServer(): Cannot register component to registry. Error {0}", e.Message);
             }
         }
 

@@ -488,7 +488,7 @@ namespace CallaVel.COM.Classes
                                         }
                                         else
                                         {
-                                            resRet.Result = resRet.Result = (int)VPNReturnCodes.ERROR_CONNECTING_VPN;
+                                            resRet.Result = (int)VPNReturnCodes.ERROR_CONNECTING_VPN;
                                             if (IsTokenInvalid(connectionRes))
                                             {
                                                 if (reentrancy)

@@ -155,7 +155,7 @@ namespace BridaRex.Models.Common.ParentalControl
             {
                 if (isDomainAll)
                     return " ";
-                return Counter.ToString("#,#.;(0);0") + " " + Translator.UATranslate("accesos"); ;
+                return Counter.ToString("#,#.;(0);0") + " " + Translator.UATranslate("accesos");
             }
             set
             {
