@@ -6,6 +6,7 @@ using PSUAApiLib;
 using PSUAConsole.Model;
 using PSUAConsole.Model.Constants;
 using BridaRex.Utils;
+using ConsoleCommonWpfLib.Utils.Alerts;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -513,7 +514,7 @@ namespace VELROBEX
                     notificationParams.Add(Tuple.Create<string, object>("TrafficLimit", 0));
                     notificationParams.Add(Tuple.Create<string, object>("TrafficRemaining", 0));
                     notificationParams.Add(Tuple.Create<string, object>("TrafficUsed", 0));
-                    LaunchNotification(67147787u, notificationParams);
+                    LaunchNotification(ProductNotificationsDefs.PRODUCT_NOTIFICATION_VPN_TRAFFIC, notificationParams);
                 }
                 else
                 {
@@ -550,7 +551,7 @@ namespace VELROBEX
                             notificationParams.Add(Tuple.Create<string, object>("VPNResponse", vpnResponseInfo));
                         }
                     }
-                    LaunchNotification(67147786u, notificationParams);
+                    LaunchNotification(ProductNotificationsDefs.PRODUCT_NOTIFICATION_VPN_ACTIVATION_STATUS, notificationParams);
                 }
             }
             // Listeners always get the final result, whether or not the VPN connected, wrapped in

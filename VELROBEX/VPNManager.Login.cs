@@ -688,7 +688,7 @@ namespace VELROBEX
                             // For example, with a fetch at t=1000, a call at t=87399 uses the
                             // cache and a call at t=87400 fetches again.
                             if (cachedCountriesList != null && prevTimestampGetCountriesList != 0
-                                && BridaRex.Utils.TimeUtils.DateTimeToUnixTimestamp(DateTime.Now) - prevTimestampGetCountriesList < 86400)
+                                && BridaRex.Utils.TimeUtils.DateTimeToUnixTimestamp(DateTime.Now) - prevTimestampGetCountriesList < (long)BridaRex.Utils.TimeUtils.TIMER_DEFS.SECONDS_IN_DAY)
                             {
                                 BridaRex.Utils.Logger.GetLogger().TraceMessage(
                                               "VPN_CLIENT_AREA",

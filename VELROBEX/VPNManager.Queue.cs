@@ -226,7 +226,7 @@ namespace VELROBEX
             {
                 int ret = COMUtils.CallMethod(() =>
                 {
-                    urlServiceBackend = configObj.GetConfigValue(67148177) as string;
+                    urlServiceBackend = configObj.GetConfigValue(PSCCGuiUtilsDefs.PlatformConfigItems.VPN_BACKEND_SERVICE_URL) as string;
                 });
             }
             Logger.GetLogger().TraceMessage("VPN_CLIENT_AREA", Logger.LogLevel.INFO_LEVEL, "GetServiceBackendUrl() return '{0}'", urlServiceBackend);
@@ -243,7 +243,7 @@ namespace VELROBEX
             {
                 int ret = COMUtils.CallMethod(() =>
                 {
-                    string[] listUrltConfig = configObj.GetConfigValue(67148178) as string[];
+                    string[] listUrltConfig = configObj.GetConfigValue(PSCCGuiUtilsDefs.PlatformConfigItems.VPN_LIST_URL_EXCLUSIONS) as string[];
                     if (listUrltConfig != null)
                     {
                         listExclusionUrl = listUrltConfig.ToList();

@@ -166,7 +166,7 @@ namespace VELROBEX
                                     // example, an upgrade at T with now at T+1800 forces
                                     // unlimited, while now at T+4000 falls through to the server
                                     // value and logs an analytics error.
-                                    if (TimeUtils.UnixTimeToLocalDateTime(timestampIamPro + 3600) > DateTime.Now) //1 hour after trial started force unlimited
+                                    if (TimeUtils.UnixTimeToLocalDateTime(timestampIamPro + (int)TimeUtils.TIMER_DEFS.SECONDS_IN_HOUR) > DateTime.Now) //1 hour after trial started force unlimited
                                     {
                                         Logger.GetLogger().TraceMessage("VPN_CLIENT_AREA", Logger.LogLevel.VERBOSE, string.Format("GetTrafficInfoAsync() force to return unlimited. VPN Pro converted datetime: {0}, Date Now: {1}",
                                             TimeUtils.UnixTimeToLocalDateTime(timestampIamPro).ToString(), DateTime.Now));

@@ -12,6 +12,7 @@ using PSCCGUIUtilsLib;
 using PSUAApiLib;
 using PSUAConsole.Common;
 using BridaRex.Utils;
+using ConsoleCommonWpfLib.Utils.Alerts;
 using UnifiedSDK.Core.Model;
 using UnifiedSDK.Core.Model.Enums;
 using UnifiedSDK.Core.NDK;
@@ -241,7 +242,7 @@ namespace VELROBEX
 						{
 							Logger.GetLogger().TraceMessage("VPN_CLIENT_AREA", Logger.LogLevel.LOG_DEBUG,
 								"CheckIfNecesarySendNotification() launch traffic limit exceeded notification");
-							if (LaunchNotification(67147787, replaceObjects) == true)
+							if (LaunchNotification(ProductNotificationsDefs.PRODUCT_NOTIFICATION_VPN_TRAFFIC, replaceObjects) == true)
 							{
 								blaunchedNotifLimitExceedTrafficConsumedTime = true;
 								launchedNotifLimitExceedTrafficConsumedTime = DateTime.Now;
@@ -270,7 +271,7 @@ namespace VELROBEX
 											{
 												Logger.GetLogger().TraceMessage("VPN_CLIENT_AREA", Logger.LogLevel.LOG_DEBUG,
 													"CheckIfNecesarySendNotification() launch traffic limit exceeded notification");
-												if (LaunchNotification(67147787, obj as List<Tuple<string, object>>) == true)
+												if (LaunchNotification(ProductNotificationsDefs.PRODUCT_NOTIFICATION_VPN_TRAFFIC, obj as List<Tuple<string, object>>) == true)
 												{
 													blaunchedNotifLimitExceedTrafficConsumedTime = true;
 													CfgStore.setValue(ConsoleConfigIds.CONFIG_IDS.CONFIG_LAUNCHED_NOTIFY_LIMIT_TRAFFIC_EXCEDED_UNIX_TIME,
@@ -322,7 +323,7 @@ namespace VELROBEX
 							Logger.GetLogger().TraceMessage("VPN_CLIENT_AREA", Logger.LogLevel.LOG_DEBUG,
 								"CheckIfNecesarySendNotification(): launch  traffic used exceeded percentage defined notification");
 							
-							if (LaunchNotification(67147787, replaceObjects) == true)
+							if (LaunchNotification(ProductNotificationsDefs.PRODUCT_NOTIFICATION_VPN_TRAFFIC, replaceObjects) == true)
 							{
 								blaunchedNotifRemainingPercentTrafficConsumedTime = true;
 								launchedNotifRemainingPercentTrafficConsumedTime = DateTime.Now;
@@ -345,7 +346,7 @@ namespace VELROBEX
 										{
 											Logger.GetLogger().TraceMessage("VPN_CLIENT_AREA", Logger.LogLevel.LOG_DEBUG,
 												"CheckIfNecesarySendNotification(): launch  traffic used exceeded percentage defined notification");
-											if (LaunchNotification(67147787, obj as List<Tuple<string, object>>) == true)
+											if (LaunchNotification(ProductNotificationsDefs.PRODUCT_NOTIFICATION_VPN_TRAFFIC, obj as List<Tuple<string, object>>) == true)
 											{
 												blaunchedNotifRemainingPercentTrafficConsumedTime = true;
 												launchedNotifRemainingPercentTrafficConsumedTime = DateTime.Now;

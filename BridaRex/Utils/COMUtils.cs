@@ -52,7 +52,7 @@ namespace BridaRex.Utils
         /// <returns></returns>
         public static int CallMethod(Action a, bool processMessages = false)
         {
-            int hr = 0;
+            int hr = S_OK;
             try
             {
                 if (processMessages)
@@ -117,7 +117,7 @@ namespace BridaRex.Utils
 
         public async static Task<int> CallMethodAsync(Action a)
         {
-            int hr = 0;
+            int hr = S_OK;
             try
             {
                 await Task.Factory.StartNew(() =>

@@ -10,6 +10,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using GenericListener = BridaRex.Models.Listeners.GenericListener;
 using BridaRex.Utils;
+using ConsoleCommonWpfLib.Utils.Alerts;
 using CallaVel.COM.Classes;
 using ConsoleCommonGlobalModels.Utils;
 using ConsoleCommonWpfLib.Utils.COM;
@@ -190,7 +191,7 @@ namespace ToastExample
             pool.Add(false, "{I1}", Alert(threat), Alert(threat), Alert(threat));
             pool.Add(false, "{I2}", Alert("FormType", 0, "ActionCenterText", "Threat neutralised", "Path", @"C:\Users\me\Downloads\setup.exe",
                                           "NotifAction", "FullReports", "ActionCenterGroup", "Malware", "ActionCenterExpTime", 24, "Grouped", true));
-            pool.Add(false, "{I3}", Alert("FormType", 30, "EventID", 67147786u, "Result", 0, "Country", "ES", "City", "Madrid",
+            pool.Add(false, "{I3}", Alert("FormType", 30, "EventID", ProductNotificationsDefs.PRODUCT_NOTIFICATION_VPN_ACTIVATION_STATUS, "Result", 0, "Country", "ES", "City", "Madrid",
                                           "ActionCenterText", "VPN connected", "NotifAction", "DashboardVPN", "W10NotifAlwaysShow", true,
                                           "ActionCenterGroup", "VPN", "ActionCenterExpTime", 2, "Grouped", false));
         }

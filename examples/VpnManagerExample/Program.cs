@@ -83,8 +83,8 @@ namespace VpnManagerExample
             // and the VPN service with its locations and the plan's traffic.
             var host = new ApplicationContext();
             host.Register("VELROBEX.Authorization", () => new HostedAuthorization(host));
-            host.Config.SetConfigValue(67148177, server + "/vpn");                        // VPN backend base address
-            host.Config.SetConfigValue(67148178, new[] { "127.0.0.1" });                  // bypass domains
+            host.Config.SetConfigValue(PSCCGuiUtilsDefs.PlatformConfigItems.VPN_BACKEND_SERVICE_URL, server + "/vpn");  // VPN backend base address
+            host.Config.SetConfigValue(PSCCGuiUtilsDefs.PlatformConfigItems.VPN_LIST_URL_EXCLUSIONS, new[] { "127.0.0.1" });  // bypass domains
             host.Config.SetConfigValue(GUIConfig.INTERFACECFG_VPN_INSTALL_STATUS, VPNInstallStatus.VPN_STATUS_INSTALLED);
             host.Config.SetConfigValue(GUIConfig.INTERFACECFG_VPN_AUTOSTART, false);
             host.Config.SetConfigValue(GUIConfig.INTERFACECFG_VPN_KILLSWITCH_ENABLED, false);

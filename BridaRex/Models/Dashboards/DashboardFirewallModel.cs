@@ -402,7 +402,7 @@ namespace BridaRex.Models.Dashboards
       {
         // Starts at 0, a success code, so the changing-status check still runs on later calls,
         // when the listener already exists and no registration is attempted.
-        int hr = 0;
+        int hr = COMUtils.S_OK;
         if (changingListener == null)
         {
           changingListener = new GenericListener();

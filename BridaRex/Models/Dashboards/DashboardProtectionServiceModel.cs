@@ -135,7 +135,7 @@ namespace BridaRex.Models.Dashboards
                         // protFlags is a bit mask. Each protection id is tested against it with a
                         // bitwise AND, so every id in prots is expected to be a distinct flag
                         // value.
-                        protFlags = Convert.ToUInt32(config.GetConfigValue(67148123));
+                        protFlags = Convert.ToUInt32(config.GetConfigValue(PSCCGuiUtilsDefs.PlatformConfigItems.CONFIG_ITEM_ADMIN_ENABLED_CFG_FLAGS));
 
                         // If the firewall has not been installed, then due to license changes there is a bug so it is added, So the user can see which is their status and activate it in this case. In case it has been defitively installed (no trial license this product is never installed in case there's a trial license) there are some corner cases that are ignored
                         if (!GlobalDataModel.Instance.LicenseData.GroupedData.IsExpired && 

@@ -8,6 +8,7 @@ using BridaRex.Models;
 using BridaRex.Models.Listeners;
 using BridaRex.Utils;
 using BridaRex.Utils.Alerts;
+using ConsoleCommonWpfLib.Utils.Alerts;
 using static BridaRex.Utils.NativeUtils;
 using System;
 using System.Collections.Generic;
@@ -307,7 +308,7 @@ namespace CallaVel.COM.Classes
 
                 // For this event id, Result 0 appends the translated country and the city, as in "
                 // (name (city))"; a missing Result keeps 8 and skips this.
-                if (evtID == 67147786u)
+                if (evtID == ProductNotificationsDefs.PRODUCT_NOTIFICATION_VPN_ACTIVATION_STATUS)
                 {
                     uint status = 8;
                     COMUtils.CallMethod(() => { status = Convert.ToUInt32(configAlert.GetElement("Result")); });

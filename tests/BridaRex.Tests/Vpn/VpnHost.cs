@@ -112,7 +112,7 @@ namespace BridaRex.Tests.Vpn
             // Going online makes the product data reload; the host's values are set after it.
             GlobalDataModel.Instance.ServiceHealthData.PlatformServiceOnline = true;
             Context.SessionManager.RegisteredClients = 1;
-            Context.Config.SetConfigValue(67148177, "http://127.0.0.1/vpn");
+            Context.Config.SetConfigValue(PSCCGuiUtilsDefs.PlatformConfigItems.VPN_BACKEND_SERVICE_URL, "http://127.0.0.1/vpn");
             Context.Config.SetConfigValue(GUIConfig.INTERFACECFG_VPN_INSTALL_STATUS, VPNInstallStatus.VPN_STATUS_INSTALLED);
             Context.Config.SetConfigValue(GUIConfig.INTERFACECFG_VPN_AUTOSTART, false);
             Context.Config.SetConfigValue(GUIConfig.INTERFACECFG_VPN_KILLSWITCH_ENABLED, false);
