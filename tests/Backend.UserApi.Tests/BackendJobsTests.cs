@@ -43,6 +43,7 @@ public class BackendJobsTests
 
         Assert.Equal(ResponseResult.Ok, (await backend.Service.VerifyAsync(new VerifyParams(user, password))).Result);
         Assert.Equal(ResponseResult.NotAuthorized, (await backend.Service.VerifyAsync(new VerifyParams(user, "wrong"))).Result);
+        Assert.Equal($"UserName={user}", new VerifyParams(user, password).ToString());
     }
 
     [Fact]

@@ -17,8 +17,7 @@ namespace Backend.UserApi.Parameters
         /// <param name="password">Пароль пользователя</param>
         public VerifyParams(string userName, string password)
         {
-            // Both values are stored as given; the password is also marked for inclusion in the
-            // string form.
+            // Both values are stored as given; only the user name goes into the string form.
             this.UserName = userName;
             this.Password = password;
         }
@@ -33,7 +32,6 @@ namespace Backend.UserApi.Parameters
         /// <summary>
         /// Пароль пользователя
         /// </summary>
-        [StringifyIncluded]
         [ParamName("password")]
         public string Password { get; }
 
