@@ -65,6 +65,9 @@ namespace BridaRex.Models.Dashboards
             // This runs on the worker thread. It reads ListProtectionService for the comparison
             // while the UI may be bound to that same collection.
             List<ProtectionServiceStatusModel> _adminToolsConfig = getAdminToolsConfig();
+            // Without the admin-products object there is no list, and the current one is kept.
+            if (_adminToolsConfig == null)
+                return;
 
             // Set to the FastObservableCollection
             bool equals = _adminToolsConfig.Count == ListProtectionService.Count && !_adminToolsConfig.Except(ListProtectionService).Any() && !ListProtectionService.Except(_adminToolsConfig).Any();
