@@ -97,7 +97,7 @@ namespace BridaRex.Utils
                 varResult = System.Environment.MachineName;
                 res = 0;
             }
-            else if (strParam.CompareTo("ExtendPcName") == 0)
+            else if (strParam.CompareTo("ExtendMalwareName") == 0)
             {
                 if (mapNotificationData != null)
                 {

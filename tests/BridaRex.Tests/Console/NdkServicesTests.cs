@@ -63,6 +63,31 @@ namespace BridaRex.Tests.Console
             Assert.Equal("from product info|from config|" + Environment.MachineName + "|{Unknown}|end", text);
         }
 
+        // The host's notification data fails on a key it does not hold, so the parser goes on to
+        // the special names.
+        private class HostNotificationData : NDKStringMap, INDKStringMap
+        {
+            public new object GetElement(string key)
+            {
+                if (!Contains(key))
+                    throw new System.Collections.Generic.KeyNotFoundException(key);
+                return base.GetElement(key);
+            }
+        }
+
+        [Fact]
+        public void ParserNamesTheDetectedMalware()
+        {
+            var ctx = ScreenHost.Start();
+            var info = new NDKStringMap();
+            info.SetElement("Name", "Trojan.Test");
+            ctx.MalwareInfo.Known[42] = info;
+            var data = new HostNotificationData();
+            data.SetElement("DetectionID", 42);
+
+            Assert.Equal("Trojan.Test found", new ParserParamsUtils(data).start_parser("{ExtendMalwareName} found"));
+        }
+
         [Fact]
         public void ParserStopsAtAnEmptyPlaceholder()
         {
