@@ -258,7 +258,7 @@ namespace VELROBEX
         private void VpnSDK_StateChanged(object sender, UnifiedSDK.Core.Model.EventArgs.StateChangedEventArgs e)
         {
             // SDK states are mapped onto this class's state codes: Connected to 2, Disconnected to
-            // 0, Disconnecting to 3. Any other state is ignored.
+            // 0, Disconnecting to 1. Any other state is ignored.
             if (e.State == OperationalState.Connected)
             {
                 _connectionService_VpnStateChanged(2);
@@ -269,7 +269,7 @@ namespace VELROBEX
             }
             else if (e.State == OperationalState.Disconnecting)
             {
-                _connectionService_VpnStateChanged(3);
+                _connectionService_VpnStateChanged(1);
             }
         }
 

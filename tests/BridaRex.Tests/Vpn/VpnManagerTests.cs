@@ -74,6 +74,20 @@ namespace BridaRex.Tests.Vpn
         }
 
         [Fact]
+        public void SdkDisconnecting_IsSentAsDisconnecting()
+        {
+            using (var host = new VpnHost())
+            {
+                var status = new Recorder();
+                host.Vpn.AddStatusConnectionChange(status);
+                object sdk = typeof(VPNManager).GetProperty("UnifiedSdkObject", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(host.Vpn);
+                sdk.GetType().GetMethod("RaiseStateChanged", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(sdk, new object[] { OperationalState.Disconnecting });
+
+                Assert.Equal(1u, status.NextData());
+            }
+        }
+
+        [Fact]
         public void GetTrafficInfo_WithNoLicence_AnswersModuleNotEnabledAndNoCounters()
         {
             using (var host = new VpnHost())
