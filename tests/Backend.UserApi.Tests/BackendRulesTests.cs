@@ -52,13 +52,14 @@ public class BackendRulesTests
     }
 
     [Fact]
-    public void UnlimitedIsFlaggedButCarriedAsError()
+    public void UnlimitedTrafficIsFlaggedAndSucceeds()
     {
         var response = Map(new RemainingTrafficResponseMapper(), HttpStatusCode.OK, "{\"result\":\"UNLIMITED\"}");
 
         Assert.True(response.IsUnlimited);
         Assert.Equal(ResponseResult.Unlimited, response.Result);
-        Assert.Equal("UNLIMITED", response.Error);
+        Assert.Null(response.Error);
+        Assert.True(response.RequestSucceeded);
     }
 
     [Fact]

@@ -16,6 +16,13 @@ internal sealed class RemainingTrafficResponseMapper : ResponseMapper<RemainingT
         var response = base.FromResponse(content, message);
         response.IsUnlimited = response.Result == ResponseResult.Unlimited;
 
+        // The base mapper takes every result but Ok as an error; unlimited traffic is a success.
+        if (response.IsUnlimited && response.Error == response.RawResult)
+        {
+            response.Error = null;
+            response.DeserializingSucceeded = true;
+        }
+
         return response;
     }
 

@@ -12,8 +12,9 @@ namespace Backend.UserApi.Responses
     public abstract class BaseBackendResponse : BaseResponse
     {
         /// <summary>
-        /// This is set to true by the OnDeserializing hook and to false by SetError; in every other
-        /// case it stays false.
+        /// This is set to true by the OnDeserializing hook and to false by SetError (the
+        /// remaining-traffic mapper sets it back for an unlimited result); in every other case it
+        /// stays false.
         /// </summary>
         public bool DeserializingSucceeded { get; internal set; }
 
