@@ -830,6 +830,8 @@ namespace CallaVel.COM.Classes
                                 mapResult.SetStringValue(VALUE_PROPERTY_TRAFFICREMAINING, 0.ToString());
                                 mapResult.SetStringValue(VALUE_PROPERTY_TRAFFICUSED, 0.ToString());
                             }
+
+                            evt.SetEventData(mapResult);
                         });
 
                         if (COMUtils.SUCCEEDED(hresult))
