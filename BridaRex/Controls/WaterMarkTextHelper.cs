@@ -52,7 +52,9 @@ namespace BridaRex.Controls
                 obj.SetValue(HasTextProperty, false);
         }
 
-        private static readonly DependencyProperty HasTextProperty = DependencyProperty.RegisterAttached("HasText", typeof(bool), typeof(WaterMarkTextHelper), new FrameworkPropertyMetadata(false));
+        public static readonly DependencyProperty HasTextProperty = DependencyProperty.RegisterAttached("HasText", typeof(bool), typeof(WaterMarkTextHelper), new FrameworkPropertyMetadata(false));
+        
+        public static bool GetHasText(DependencyObject obj){return (bool)obj.GetValue(HasTextProperty);}
         
         public bool HasText{get { return (bool)GetValue(HasTextProperty); }set { SetValue(HasTextProperty, value); }}
 
