@@ -121,13 +121,13 @@ namespace BridaRex.Utils
 
                 try
                 {
-                    // Write decrypted bytes into the target file stream
-                    var fsTarget = new FileStream(targetFilePath, FileMode.Create, FileAccess.Write);
-                    using (var csTarget = new CryptoStream(fsTarget, transform, CryptoStreamMode.Write))
+                    using (var fsSource = new FileStream(sourceFilePath, FileMode.Open, FileAccess.Read))
                     {
-                        using (var fsSource = new FileStream(sourceFilePath, FileMode.Open, FileAccess.Read))
+                        if (IsEncrypted(fsSource))
                         {
-                            if (IsEncrypted(fsSource))
+                            // Write decrypted bytes into the target file stream
+                            var fsTarget = new FileStream(targetFilePath, FileMode.Create, FileAccess.Write);
+                            using (var csTarget = new CryptoStream(fsTarget, transform, CryptoStreamMode.Write))
                             {
                                 fsSource.CopyTo(csTarget);
                             }

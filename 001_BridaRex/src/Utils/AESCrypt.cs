@@ -118,14 +118,16 @@ namespace BridaRex.Utils
                 var decryptor = csp.CreateDecryptor(csp.Key, csp.IV);
                 try
                 {
-                    var fsOutputFile = new FileStream(targetFilePath, FileMode.Create, FileAccess.Write);
-
-                    using (var cryptoStream = new CryptoStream(fsOutputFile, decryptor, CryptoStreamMode.Write))
                     using (var fsInputFile = new FileStream(sourceFilePath, FileMode.Open, FileAccess.Read))
                     {
                         if (IsEncrypted(fsInputFile))
                         {
-                            fsInputFile.CopyTo(cryptoStream);
+                            var fsOutputFile = new FileStream(targetFilePath, FileMode.Create, FileAccess.Write);
+
+                            using (var cryptoStream = new CryptoStream(fsOutputFile, decryptor, CryptoStreamMode.Write))
+                            {
+                                fsInputFile.CopyTo(cryptoStream);
+                            }
                         }
                     }
                 }

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace BridaRex.Tests.Console
 {
-    // The console's text, size and time conversions.
+    // The console's text, size and time conversions, and its file decryption.
     public class ConversionTests
     {
         [Theory]
@@ -35,6 +35,20 @@ namespace BridaRex.Tests.Console
 
             Assert.Equal(Environment.NewLine + "a,b" + Environment.NewLine, System.IO.File.ReadAllText(path));
             System.IO.File.Delete(path);
+        }
+
+        [Fact]
+        public void DecryptingAnUnmarkedFileLeavesTheTargetAsItWas()
+        {
+            string source = System.IO.Path.GetTempFileName(), target = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllText(source, "plain");
+            System.IO.File.WriteAllText(target, "kept");
+
+            AESCrypt.GetAESCrypt().DecryptFile(source, target);
+
+            Assert.Equal("kept", System.IO.File.ReadAllText(target));
+            System.IO.File.Delete(source);
+            System.IO.File.Delete(target);
         }
 
         [Theory]

@@ -111,13 +111,13 @@ namespace BridaRex.Utils
                 var transform = AESManaged.CreateDecryptor(AESManaged.Key, AESManaged.IV);
                 try
                 {
-                    using (CryptoStream cryptoStream = new CryptoStream(new FileStream(targetFilePath, FileMode.Create, FileAccess.Write),
-                                                                        transform,
-                                                                        CryptoStreamMode.Write))
+                    using (FileStream encryptedFS = new FileStream(sourceFilePath, FileMode.Open, FileAccess.Read))
                     {
-                        using (FileStream encryptedFS = new FileStream(sourceFilePath, FileMode.Open, FileAccess.Read))
+                        if (IsEncrypted(encryptedFS))
                         {
-                            if (IsEncrypted(encryptedFS))
+                            using (CryptoStream cryptoStream = new CryptoStream(new FileStream(targetFilePath, FileMode.Create, FileAccess.Write),
+                                                                                transform,
+                                                                                CryptoStreamMode.Write))
                             {
                                 encryptedFS.CopyTo(cryptoStream);
                             }
